@@ -1,0 +1,8 @@
+namespace VelaShell.Core.Models;
+
+public enum SessionStatus
+{
+    Disconnected,
+    Connecting,
+    Connected
+}

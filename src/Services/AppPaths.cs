@@ -1,0 +1,12 @@
+namespace VelaShell.Services;
+
+/// <summary>The one folder where the program keeps everything it stores.</summary>
+public static class AppPaths
+{
+    public static string ConfigDirectory =>
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "VelaShell");
+
+    public static string LogDirectory => Path.Combine(ConfigDirectory, "logs");
+
+    public static string SettingsFile => Path.Combine(ConfigDirectory, "settings.json");
+}
