@@ -52,6 +52,6 @@ public sealed class ToastViewModel(string message, ToastKind kind, string? actio
     public bool IsWarning => Kind == ToastKind.Warning;
     public bool IsError => Kind == ToastKind.Error;
     public string ActionText { get; } = actionText ?? "";
-    public bool HasAction => action is not null && ActionText.Length > 0;
+    public bool HasAction => Action is not null && ActionText.Length > 0;
     public Action? Action { get; } = action;
 }
