@@ -2,8 +2,12 @@ using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
 using Microsoft.Extensions.DependencyInjection;
+using VelaShell.Core.Credentials;
+using VelaShell.Core.Data;
+using VelaShell.Docking;
 using VelaShell.Presentation.ViewModels;
 using VelaShell.Services;
+using VelaShell.Services.Ssh;
 using VelaShell.ViewModels;
 using VelaShell.Views;
 
@@ -23,13 +27,24 @@ public partial class App : Application
         base.OnFrameworkInitializationCompleted();
     }
 
+    /// <summary>The main window the program opened last; dialogs of services open over it.</summary>
+    public MainWindow? MainWindow { get; private set; }
+
     public MainWindow CreateMainWindow() =>
-        new() { DataContext = Services!.GetRequiredService<MainWindowViewModel>() };
+        MainWindow = new MainWindow { DataContext = Services!.GetRequiredService<MainWindowViewModel>() };
 
     private static ServiceProvider ConfigureServices()
     {
         var services = new ServiceCollection();
         services.AddSingleton<ISettingsService>(_ => JsonSettingsService.Load(AppPaths.SettingsFile));
+        services.AddSingleton<ISessionRepository>(_ => new JsonSessionRepository(AppPaths.FileIn("sessions.json")));
+        services.AddSingleton<ISharedCredentialStore>(_ => new JsonSharedCredentialStore(AppPaths.FileIn("credentials.json")));
+        services.AddSingleton<IKnownHostStore>(_ => new JsonKnownHostStore(AppPaths.FileIn("known_hosts.json")));
+        services.AddSingleton<IHostKeyPrompt, DialogHostKeyPrompt>();
+        services.AddSingleton<HostKeyVerifier>();
+        services.AddSingleton<SshConnector>();
+        services.AddSingleton<DockWorkspace>();
+        services.AddSingleton<SidebarViewModel>();
         services.AddSingleton<StatusBarViewModel>();
         services.AddSingleton<ToastHostViewModel>();
         services.AddSingleton<NotificationPanelViewModel>();

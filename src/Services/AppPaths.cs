@@ -8,5 +8,7 @@ public static class AppPaths
 
     public static string LogDirectory => Path.Combine(ConfigDirectory, "logs");
 
-    public static string SettingsFile => Path.Combine(ConfigDirectory, "settings.json");
+    public static string SettingsFile => FileIn("settings.json");
+
+    public static string FileIn(string name) => Path.Combine(ConfigDirectory, name);
 }

@@ -1,5 +1,4 @@
 using Avalonia;
-using Avalonia.Controls.ApplicationLifetimes;
 
 namespace VelaShell.Services;
 
@@ -21,7 +20,7 @@ public static class FireAndForget
 
     public static async Task OpenExternalAsync(string url)
     {
-        var window = (Application.Current?.ApplicationLifetime as IClassicDesktopStyleApplicationLifetime)?.MainWindow;
+        var window = (Application.Current as App)?.MainWindow;
         if (window is null || !await window.Launcher.LaunchUriAsync(new Uri(url)))
             throw new InvalidOperationException("No launcher could open " + url);
     }

@@ -1,22 +1,73 @@
+using System.ComponentModel;
 using ReactiveUI;
 using ReactiveUI.Primitives;
+using VelaShell.Core.Models;
+using VelaShell.Docking;
 using VelaShell.Presentation.ViewModels;
+using VelaShell.Services.Ssh;
 
 namespace VelaShell.ViewModels;
 
-/// <summary>The main window: the status bar, toasts and notification centre over the workspace.</summary>
+/// <summary>The main window: the session list, the dock workspace, the status bar, toasts and notifications.</summary>
 public sealed class MainWindowViewModel : ReactiveObject
 {
-    public MainWindowViewModel(StatusBarViewModel statusBar, ToastHostViewModel toasts, NotificationPanelViewModel notifications)
+    private readonly SshConnector _connector;
+    private TerminalTabViewModel? _activeTerminal;
+
+    public MainWindowViewModel(DockWorkspace workspace, SidebarViewModel sidebar, SshConnector connector,
+        StatusBarViewModel statusBar, ToastHostViewModel toasts, NotificationPanelViewModel notifications)
     {
+        Workspace = workspace;
+        Sidebar = sidebar;
+        _connector = connector;
         StatusBar = statusBar;
         Toasts = toasts;
         Notifications = notifications;
         ToggleNotificationsCommand = ReactiveCommand.Create(() => { Notifications.IsOpen = !Notifications.IsOpen; });
+        workspace.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(DockWorkspace.ActiveDocument))
+                FollowActiveTerminal();
+        };
     }
 
+    public DockWorkspace Workspace { get; }
+    public SidebarViewModel Sidebar { get; }
     public StatusBarViewModel StatusBar { get; }
     public ToastHostViewModel Toasts { get; }
     public NotificationPanelViewModel Notifications { get; }
     public ReactiveCommand<RxVoid, RxVoid> ToggleNotificationsCommand { get; }
+
+    /// <summary>Opens a connecting tab for the session; once connected, its terminal tab takes the place.</summary>
+    public ConnectingDocument Connect(SessionProfile profile)
+    {
+        var document = new ConnectingDocument(profile.DisplayName, $"{profile.Username}@{profile.Host}:{profile.Port}",
+            async (progress, cancellationToken) =>
+                new TerminalDocument(await TerminalTabViewModel.OpenAsync(await _connector.ConnectAsync(profile, progress, cancellationToken))));
+        document.Connected += (connecting, terminal) => Workspace.Replace(connecting, terminal);
+        Workspace.Open(document);
+        document.Start();
+        return document;
+    }
+
+    private void FollowActiveTerminal()
+    {
+        if (_activeTerminal is not null)
+            _activeTerminal.PropertyChanged -= OnTerminalChanged;
+        _activeTerminal = (Workspace.ActiveDocument as TerminalDocument)?.Terminal;
+        if (_activeTerminal is not null)
+            _activeTerminal.PropertyChanged += OnTerminalChanged;
+        OnTerminalChanged(null, null);
+    }
+
+    private void OnTerminalChanged(object? sender, PropertyChangedEventArgs? e)
+    {
+        var terminal = _activeTerminal;
+        var profile = terminal?.Session.Profile;
+        StatusBar.IsConnected = terminal?.IsConnected == true;
+        StatusBar.ConnectionInfo = profile is null ? "" : $"{profile.Username}@{profile.Host}:{profile.Port}";
+        StatusBar.Latency = terminal?.Latency is { } latency ? $"{latency.TotalMilliseconds:0} ms" : "";
+        StatusBar.ServerInfo = terminal?.IsConnected == true ? terminal.Session.Client.ConnectionInfo.ServerVersion : "";
+        StatusBar.SessionInfo = terminal?.ConnectionError ?? "";
+    }
 }

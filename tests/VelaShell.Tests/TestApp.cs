@@ -4,6 +4,7 @@ using ReactiveUI.Avalonia;
 using VelaShell.Tests;
 
 [assembly: AvaloniaTestApplication(typeof(TestApp))]
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace VelaShell.Tests;
 

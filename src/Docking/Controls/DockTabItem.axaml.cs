@@ -15,7 +15,7 @@ public partial class DockTabItem : DockTabItemBase
     /// Resolves null while DataContext is not a TerminalDocument or has no terminal, so every menu
     /// handler below does nothing instead of throwing.
     /// </summary>
-    private ViewModels.TerminalTabViewModel? Terminal
+    private VelaShell.ViewModels.TerminalTabViewModel? Terminal
         => (DataContext as TerminalDocument)?.Terminal;
 
     /// <summary>

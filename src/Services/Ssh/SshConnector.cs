@@ -1,0 +1,132 @@
+using System.Net;
+using Renci.SshNet;
+using VelaShell.Core.Credentials;
+using VelaShell.Core.Data;
+using VelaShell.Core.Models;
+using VelaShell.Core.Resources;
+
+namespace VelaShell.Services.Ssh;
+
+/// <summary>
+/// Opens SSH connections for saved sessions: the credential (own, shared, key file, default key or agent),
+/// the proxy of the settings, the jump host, and the host key check.
+/// </summary>
+public sealed class SshConnector(
+    ISettingsService settings,
+    ISessionRepository sessions,
+    ISharedCredentialStore credentials,
+    HostKeyVerifier verifier)
+{
+    public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
+
+    public async Task<SshSession> ConnectAsync(SessionProfile profile, IProgress<string>? progress, CancellationToken cancellationToken)
+    {
+        SshSession? jump = null;
+        ForwardedPortLocal? tunnel = null;
+        try
+        {
+            var (host, port) = (profile.Host, profile.Port);
+            var useProxy = true;
+            if (profile.JumpHostId is { } jumpId)
+            {
+                var jumpProfile = sessions.Find(jumpId) ?? throw new InvalidOperationException(Strings.Get("Connect_JumpHostMissing"));
+                progress?.Report(Strings.Format("Connect_ViaJumpHost", jumpProfile.DisplayName));
+                jump = await ConnectAsync(jumpProfile, progress, cancellationToken);
+                tunnel = new ForwardedPortLocal(IPAddress.Loopback.ToString(), 0, profile.Host, (uint)profile.Port);
+                jump.Client.AddForwardedPort(tunnel);
+                tunnel.Start();
+                (host, port, useProxy) = (IPAddress.Loopback.ToString(), (int)tunnel.BoundPort, false);
+            }
+            progress?.Report(Strings.Format("Connect_Connecting", profile.Host, profile.Port));
+            var client = new SshClient(await CreateConnectionInfoAsync(profile, host, port, useProxy, cancellationToken));
+            client.HostKeyReceived += (_, e) =>
+                e.CanTrust = verifier.VerifyAsync(new HostKeyInfo(profile.Host, profile.Port, e.HostKeyName, e.HostKey)).GetAwaiter().GetResult();
+            try
+            {
+                await client.ConnectAsync(cancellationToken);
+            }
+            catch
+            {
+                client.Dispose();
+                throw;
+            }
+            return new SshSession(profile, client, jump);
+        }
+        catch
+        {
+            jump?.Dispose();
+            throw;
+        }
+    }
+
+    /// <summary>The user name and authentication methods of a session, after its shared credential and the default key.</summary>
+    public (string Username, AuthenticationMethod[] Methods) ResolveAuthentication(SessionProfile profile)
+    {
+        var username = profile.Username;
+        string? password = profile.Password, keyPath = profile.PrivateKeyPath, passphrase = profile.PrivateKeyPassphrase;
+        if (profile.Credential is { } reference)
+        {
+            var shared = credentials.Find(reference.SharedId) ?? throw new InvalidOperationException(Strings.Get("Profile_CredSourceMissing"));
+            (username, password, keyPath, passphrase) = (shared.Username, shared.Password, shared.PrivateKeyPath, shared.PrivateKeyPassphrase);
+        }
+        AuthenticationMethod[] methods = profile.AuthMethod switch
+        {
+            AuthMethod.PrivateKey => [new PrivateKeyAuthenticationMethod(username, LoadKey(keyPath ?? settings.Settings.DefaultAuthKey, passphrase))],
+            AuthMethod.Agent => [new PrivateKeyAuthenticationMethod(username, SshAgent.FromEnvironment().GetKeys().ToArray())],
+            _ => [new PasswordAuthenticationMethod(username, password ?? ""), KeyboardInteractive(username, password ?? "")]
+        };
+        return (username, methods);
+    }
+
+    private async Task<ConnectionInfo> CreateConnectionInfoAsync(SessionProfile profile, string host, int port, bool useProxy, CancellationToken cancellationToken)
+    {
+        var (username, methods) = ResolveAuthentication(profile);
+        var proxy = useProxy ? ResolveProxy(settings.Settings, host) : null;
+        if (proxy is null)
+            return new ConnectionInfo(host, port, username, methods) { Timeout = Timeout };
+        if (!settings.Settings.DisableDnsHost && !IPAddress.TryParse(host, out _))
+            host = (await Dns.GetHostAddressesAsync(host, cancellationToken))[0].ToString();
+        return new ConnectionInfo(host, port, username, proxy.Value.Type, proxy.Value.Host, proxy.Value.Port,
+            proxy.Value.Username, proxy.Value.Password, methods) { Timeout = Timeout };
+    }
+
+    /// <summary>The proxy a connection to <paramref name="host"/> goes through, or null for a direct one.</summary>
+    public static (ProxyTypes Type, string Host, int Port, string Username, string Password)? ResolveProxy(AppSettings settings, string host)
+    {
+        switch (settings.ProxyType)
+        {
+            case ProxyKind.Http:
+                return (ProxyTypes.Http, settings.ProxyUrl, settings.ProxyPort, settings.ProxyUsername, settings.ProxyPassword);
+            case ProxyKind.Socks5:
+                return (ProxyTypes.Socks5, settings.ProxyUrl, settings.ProxyPort, settings.ProxyUsername, settings.ProxyPassword);
+            case ProxyKind.System:
+                var target = new Uri("https://" + host);
+                if (HttpClient.DefaultProxy.GetProxy(target) is not { } uri || uri == target)
+                    return null;
+                var type = uri.Scheme.StartsWith("socks", StringComparison.OrdinalIgnoreCase) ? ProxyTypes.Socks5 : ProxyTypes.Http;
+                var user = Uri.UnescapeDataString(uri.UserInfo.Split(':')[0]);
+                var password = uri.UserInfo.Contains(':') ? Uri.UnescapeDataString(uri.UserInfo[(uri.UserInfo.IndexOf(':') + 1)..]) : "";
+                return (type, uri.Host, uri.Port, user, password);
+            default:
+                return null;
+        }
+    }
+
+    private static PrivateKeyFile LoadKey(string? path, string? passphrase)
+    {
+        if (string.IsNullOrWhiteSpace(path))
+            throw new InvalidOperationException(Strings.Get("Connect_NoKeyFile"));
+        return string.IsNullOrEmpty(passphrase) ? new PrivateKeyFile(path) : new PrivateKeyFile(path, passphrase);
+    }
+
+    private static KeyboardInteractiveAuthenticationMethod KeyboardInteractive(string username, string password)
+    {
+        var method = new KeyboardInteractiveAuthenticationMethod(username);
+        method.AuthenticationPrompt += (_, e) =>
+        {
+            foreach (var prompt in e.Prompts)
+                prompt.Response = password;
+        };
+        return method;
+    }
+}

@@ -1,0 +1,171 @@
+using System.Diagnostics;
+using Avalonia;
+using Avalonia.Media;
+using Avalonia.Media.Immutable;
+using Avalonia.Threading;
+using ReactiveUI;
+using Renci.SshNet;
+using VelaShell.Core.Models;
+using VelaShell.Core.Resources;
+using VelaShell.Docking.Models;
+using VelaShell.Services;
+
+namespace VelaShell.ViewModels;
+
+/// <summary>An interactive shell of a live SSH session, shown by a terminal tab.</summary>
+public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
+{
+    private static readonly string[] Accents = ["#8B7CF6", "#4FA3F7", "#4CAF50", "#F5B041", "#E57373", "#4DD0E1"];
+    private readonly ShellStream _shell;
+    private readonly DispatcherTimer _latencyTimer;
+    private SessionStatus _connectionStatus = SessionStatus.Connected;
+    private TimeSpan? _latency;
+    private string _connectionError = "";
+    private SyncInputChannel? _syncChannel;
+    private bool _disposed;
+
+    private TerminalTabViewModel(SshSession session, ShellStream shell)
+    {
+        Session = session;
+        _shell = shell;
+        Title = session.Profile.DisplayName;
+        AccentBrush = new ImmutableSolidColorBrush(Color.Parse(Accents[(int)((uint)session.Profile.Host.GetHashCode() % Accents.Length)]));
+        if (Application.Current?.TryGetResource("Icon.terminal", null, out var resource) == true && resource is Geometry icon)
+            SessionIcon = new DockTabIcon(icon);
+        _shell.Closed += (_, _) => Dispatcher.UIThread.Post(() => MarkDisconnected(Strings.Get("Terminal_Closed")));
+        _shell.ErrorOccurred += (_, e) => Dispatcher.UIThread.Post(() => MarkDisconnected(e.Exception.Message));
+        ResourceMonitor = new ResourceMonitorViewModel(session);
+        _latencyTimer = new DispatcherTimer(TimeSpan.FromSeconds(10), DispatcherPriority.Background, (_, _) => MeasureLatency());
+        _latencyTimer.Start();
+        MeasureLatency();
+    }
+
+    /// <summary>Opens an interactive shell on the session; the terminal owns the session from then on.</summary>
+    public static async Task<TerminalTabViewModel> OpenAsync(SshSession session)
+    {
+        try
+        {
+            var shell = await Task.Run(() => session.Client.CreateShellStream("xterm-256color", 120, 32, 0, 0, 65536));
+            return new TerminalTabViewModel(session, shell);
+        }
+        catch
+        {
+            session.Dispose();
+            throw;
+        }
+    }
+
+    public SshSession Session { get; }
+    public string Title { get; }
+    public IBrush AccentBrush { get; }
+    public DockTabIcon? SessionIcon { get; }
+    public ResourceMonitorViewModel? ResourceMonitor { get; }
+
+    /// <summary>What the shell prints, for the terminal view to read.</summary>
+    public Stream Output => _shell;
+
+    public SessionStatus ConnectionStatus
+    {
+        get => _connectionStatus;
+        private set
+        {
+            this.RaiseAndSetIfChanged(ref _connectionStatus, value);
+            this.RaisePropertyChanged(nameof(Status));
+            this.RaisePropertyChanged(nameof(IsConnected));
+        }
+    }
+
+    public SessionStatus Status => ConnectionStatus;
+    public bool IsConnected => ConnectionStatus == SessionStatus.Connected;
+    public TimeSpan? Latency { get => _latency; private set => this.RaiseAndSetIfChanged(ref _latency, value); }
+    public string ConnectionError { get => _connectionError; private set => this.RaiseAndSetIfChanged(ref _connectionError, value); }
+
+    public SyncInputChannel? SyncChannel
+    {
+        get => _syncChannel;
+        private set
+        {
+            this.RaiseAndSetIfChanged(ref _syncChannel, value);
+            this.RaisePropertyChanged(nameof(IsInSyncChannel));
+            this.RaisePropertyChanged(nameof(SyncChannelLabel));
+            this.RaisePropertyChanged(nameof(SyncChannelBrush));
+        }
+    }
+
+    public bool IsInSyncChannel => SyncChannel.HasValue;
+    public string SyncChannelLabel => SyncChannel?.ToString() ?? "";
+    public IBrush? SyncChannelBrush => SyncChannel is { } channel ? SyncInputChannels.BrushOf(channel) : null;
+
+    public void JoinSyncChannel(SyncInputChannel channel)
+    {
+        SyncInputChannels.Join(this, channel);
+        SyncChannel = channel;
+    }
+
+    public void LeaveSyncChannel()
+    {
+        SyncInputChannels.Leave(this);
+        SyncChannel = null;
+    }
+
+    /// <summary>Sends typed input to the shell, and to every other terminal of this one's sync channel.</summary>
+    public void SendInput(ReadOnlySpan<byte> data)
+    {
+        Write(data);
+        foreach (var peer in SyncInputChannels.PeersOf(this))
+            peer.Write(data);
+    }
+
+    public void Resize(int columns, int rows)
+    {
+        if (IsConnected)
+            _shell.ChangeWindowSize((uint)columns, (uint)rows, 0, 0);
+    }
+
+    private void Write(ReadOnlySpan<byte> data)
+    {
+        if (!IsConnected)
+            return;
+        _shell.Write(data);
+        _shell.Flush();
+    }
+
+    private void MarkDisconnected(string error)
+    {
+        if (_disposed || !IsConnected)
+            return;
+        ConnectionError = error;
+        ConnectionStatus = SessionStatus.Disconnected;
+        _latencyTimer.Stop();
+        LeaveSyncChannel();
+    }
+
+    /// <summary>The round trip of a no-op command over the connection.</summary>
+    private async void MeasureLatency()
+    {
+        if (!IsConnected)
+            return;
+        try
+        {
+            var clock = Stopwatch.StartNew();
+            await Task.Run(() => Session.Client.RunCommand("true"));
+            Latency = clock.Elapsed;
+        }
+        catch (Exception ex) when (ex is Renci.SshNet.Common.SshException or ObjectDisposedException or InvalidOperationException)
+        {
+            Latency = null;
+        }
+    }
+
+    public void Dispose()
+    {
+        if (_disposed)
+            return;
+        _disposed = true;
+        _latencyTimer.Stop();
+        SyncInputChannels.Leave(this);
+        _shell.Dispose();
+        Session.Dispose();
+        ConnectionStatus = SessionStatus.Disconnected;
+    }
+}

@@ -1,0 +1,42 @@
+using Avalonia.Headless.XUnit;
+using VelaShell.Core.Models;
+using VelaShell.Docking;
+
+namespace VelaShell.Tests;
+
+public class ConnectTests
+{
+    [AvaloniaFact]
+    public void A_session_connects_by_password_and_its_terminal_runs_commands()
+    {
+        var window = Loopback.MainWindow();
+        var terminal = Loopback.Connect(window, Loopback.Profile());
+
+        Assert.True(terminal.IsConnected);
+        Assert.True(window.ViewModel().StatusBar.IsConnected);
+        Loopback.Type(terminal, "echo hel''lo; ls /\n");
+        Loopback.ReadUntil(window, terminal, "hello");
+        Loopback.ReadUntil(window, terminal, "etc");
+
+        window.ViewModel().Workspace.RequestClose(window.ViewModel().Workspace.Documents.OfType<TerminalDocument>().Single());
+        Assert.False(terminal.IsConnected);
+        Assert.Equal(SessionStatus.Disconnected, terminal.Session.Status);
+        Assert.Throws<ObjectDisposedException>(() => terminal.Session.Client.IsConnected);
+    }
+
+    [AvaloniaFact]
+    public void A_wrong_password_shows_the_error_and_retry_connects_once_it_is_fixed()
+    {
+        var window = Loopback.MainWindow();
+        var profile = Loopback.Profile(password: "wrong");
+        var connecting = window.ViewModel().Connect(profile);
+        Loopback.WaitUntil(() => connecting.HasError);
+        Assert.NotEmpty(connecting.StatusDetail);
+        Assert.True(connecting.HasConnectionError);
+
+        profile.Password = Loopback.Password;
+        connecting.Retry();
+        Loopback.WaitUntil(() => !window.ViewModel().Workspace.Documents.Contains(connecting));
+        Assert.IsType<TerminalDocument>(Assert.Single(window.ViewModel().Workspace.Documents));
+    }
+}

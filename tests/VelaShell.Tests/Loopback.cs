@@ -1,0 +1,86 @@
+using System.Text;
+using Avalonia.VisualTree;
+using Iciclecreek.Terminal;
+using Avalonia.Threading;
+using Microsoft.Extensions.DependencyInjection;
+using VelaShell.Core.Data;
+using VelaShell.Core.Models;
+using VelaShell.Docking;
+using VelaShell.Services;
+using VelaShell.ViewModels;
+using VelaShell.Views;
+
+namespace VelaShell.Tests;
+
+/// <summary>The loopback OpenSSH server that scripts/start-sshd.sh starts, and helpers to drive the program against it.</summary>
+public static class Loopback
+{
+    public const string Host = "127.0.0.1";
+    public const int Port = 2222;
+    public const string User = "velatest";
+    public const string Password = "velatest-pw";
+    public static readonly string Dir = Environment.GetEnvironmentVariable("VELASHELL_SSHD_DIR") ?? "/tmp/velashell-sshd";
+
+    public static T Service<T>() where T : notnull => TestApp.Current.Services!.GetRequiredService<T>();
+
+    public static SessionProfile Profile(AuthMethod auth = AuthMethod.Password, string? password = Password, string? key = null) => new()
+    {
+        Name = "loopback",
+        Host = Host,
+        Port = Port,
+        Username = User,
+        AuthMethod = auth,
+        Password = password,
+        PrivateKeyPath = key is null ? null : Path.Combine(Dir, key)
+    };
+
+    /// <summary>A shown main window of the program, with no host key on record and default settings.</summary>
+    public static MainWindow MainWindow()
+    {
+        var settings = Service<ISettingsService>().Settings;
+        (settings.ConfirmFirstHostKey, settings.BlockOnHostKeyChange, settings.ProxyType) = (false, false, ProxyKind.None);
+        foreach (var known in Service<IKnownHostStore>().GetAll())
+            Service<IKnownHostStore>().Remove(known);
+        var window = TestApp.Current.CreateMainWindow();
+        window.Show();
+        return window;
+    }
+
+    public static MainWindowViewModel ViewModel(this MainWindow window) => (MainWindowViewModel)window.DataContext!;
+
+    /// <summary>Runs the UI thread until the condition holds.</summary>
+    public static void WaitUntil(Func<bool> condition, int seconds = 20)
+    {
+        var deadline = DateTime.UtcNow.AddSeconds(seconds);
+        while (!condition())
+        {
+            Assert.True(DateTime.UtcNow < deadline, "timed out");
+            Dispatcher.UIThread.RunJobs();
+            Thread.Sleep(10);
+        }
+    }
+
+    /// <summary>Connects the profile from the main window and returns its terminal once the connecting tab gave way.</summary>
+    public static TerminalTabViewModel Connect(MainWindow window, SessionProfile profile)
+    {
+        var connecting = window.ViewModel().Connect(profile);
+        WaitUntil(() => connecting.HasError || !window.ViewModel().Workspace.Documents.Contains(connecting));
+        Assert.False(connecting.HasError, connecting.StatusDetail);
+        return window.ViewModel().Workspace.Documents.OfType<TerminalDocument>().Last().Terminal!;
+    }
+
+    /// <summary>The text on screen of the terminal view that shows <paramref name="terminal"/>.</summary>
+    public static string Screen(MainWindow window, TerminalTabViewModel terminal) =>
+        window.GetVisualDescendants().OfType<VelaShell.Views.TerminalView>().Where(v => v.DataContext == terminal)
+            .Select(v => v.Content).OfType<TerminalControl>()
+            .Select(c => string.Join("\n", c.Terminal.GetVisibleLines())).FirstOrDefault() ?? "";
+
+    /// <summary>Runs the UI until the terminal's screen shows <paramref name="expected"/>.</summary>
+    public static string ReadUntil(MainWindow window, TerminalTabViewModel terminal, string expected)
+    {
+        WaitUntil(() => Screen(window, terminal).Contains(expected));
+        return Screen(window, terminal);
+    }
+
+    public static void Type(TerminalTabViewModel terminal, string text) => terminal.SendInput(Encoding.UTF8.GetBytes(text));
+}
