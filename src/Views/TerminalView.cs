@@ -9,23 +9,31 @@ namespace VelaShell.Views;
 /// <summary>The body of a terminal tab: a terminal control fed from the tab's SSH shell.</summary>
 public sealed class TerminalView : UserControl
 {
+    private TerminalControl? _control;
+
     public TerminalView()
     {
         DataContextChanged += (_, _) =>
         {
             if (DataContext is not TerminalTabViewModel terminal)
                 return;
-            var control = new TerminalControl
+            var control = _control = new TerminalControl
             {
                 Background = new SolidColorBrush(Color.Parse("#1B1D23")),
                 Foreground = new SolidColorBrush(Color.Parse("#E6E8EC")),
                 FontSize = 13,
-                Padding = new Avalonia.Thickness(6)
+                Padding = new Avalonia.Thickness(6),
+                Process = ""
             };
             control.TemplateApplied += (_, _) => control.AttachConnection(new ShellConnection(terminal));
             Content = control;
         };
     }
+
+    /// <summary>Keeps the session attached while the view moves to another pane.</summary>
+    public void BeginReparent() => _control?.BeginReparent();
+
+    public void EndReparent() => _control?.EndReparent();
 
     /// <summary>The SSH shell seen as a pseudo-terminal: output is read from the shell, typed input goes to the tab.</summary>
     private sealed class ShellConnection(TerminalTabViewModel terminal) : IPtyConnection

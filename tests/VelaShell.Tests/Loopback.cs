@@ -34,9 +34,13 @@ public static class Loopback
         PrivateKeyPath = key is null ? null : Path.Combine(Dir, key)
     };
 
-    /// <summary>A shown main window of the program, with no host key on record and default settings.</summary>
+    /// <summary>A shown main window of the program in place of the last one, with no tabs, no host key on record and default settings.</summary>
     public static MainWindow MainWindow()
     {
+        TestApp.Current.MainWindow?.Close();
+        var workspace = Service<DockWorkspace>();
+        foreach (var document in workspace.Documents.ToList())
+            workspace.RequestClose(document);
         var settings = Service<ISettingsService>().Settings;
         (settings.ConfirmFirstHostKey, settings.BlockOnHostKeyChange, settings.ProxyType) = (false, false, ProxyKind.None);
         foreach (var known in Service<IKnownHostStore>().GetAll())
@@ -49,12 +53,13 @@ public static class Loopback
     public static MainWindowViewModel ViewModel(this MainWindow window) => (MainWindowViewModel)window.DataContext!;
 
     /// <summary>Runs the UI thread until the condition holds.</summary>
-    public static void WaitUntil(Func<bool> condition, int seconds = 20)
+    public static void WaitUntil(Func<bool> condition, int seconds = 20, Func<string>? state = null)
     {
         var deadline = DateTime.UtcNow.AddSeconds(seconds);
         while (!condition())
         {
-            Assert.True(DateTime.UtcNow < deadline, "timed out");
+            if (DateTime.UtcNow > deadline)
+                Assert.Fail("timed out " + state?.Invoke());
             Dispatcher.UIThread.RunJobs();
             Thread.Sleep(10);
         }
@@ -69,17 +74,33 @@ public static class Loopback
         return window.ViewModel().Workspace.Documents.OfType<TerminalDocument>().Last().Terminal!;
     }
 
-    /// <summary>The text on screen of the terminal view that shows <paramref name="terminal"/>.</summary>
-    public static string Screen(MainWindow window, TerminalTabViewModel terminal) =>
-        window.GetVisualDescendants().OfType<VelaShell.Views.TerminalView>().Where(v => v.DataContext == terminal)
-            .Select(v => v.Content).OfType<TerminalControl>()
-            .Select(c => string.Join("\n", c.Terminal.GetVisibleLines())).FirstOrDefault() ?? "";
+    /// <summary>The text on screen of the terminal view that shows <paramref name="terminal"/>; empty while its buffer is not laid out.</summary>
+    public static string Screen(MainWindow window, TerminalTabViewModel terminal)
+    {
+        var control = window.GetVisualDescendants().OfType<VelaShell.Views.TerminalView>()
+            .Where(v => v.DataContext == terminal).Select(v => v.Content).OfType<TerminalControl>().FirstOrDefault();
+        try
+        {
+            return string.Join("\n", control?.Terminal?.GetVisibleLines() ?? []);
+        }
+        catch (NullReferenceException)
+        {
+            return "";
+        }
+    }
 
     /// <summary>Runs the UI until the terminal's screen shows <paramref name="expected"/>.</summary>
     public static string ReadUntil(MainWindow window, TerminalTabViewModel terminal, string expected)
     {
-        WaitUntil(() => Screen(window, terminal).Contains(expected));
+        WaitUntil(() => Screen(window, terminal).Contains(expected), state: () => Screen(window, terminal));
         return Screen(window, terminal);
+    }
+
+    /// <summary>Runs the UI thread until the task ends, and returns its result.</summary>
+    public static T Await<T>(Task<T> task)
+    {
+        WaitUntil(() => task.IsCompleted);
+        return task.GetAwaiter().GetResult();
     }
 
     public static void Type(TerminalTabViewModel terminal, string text) => terminal.SendInput(Encoding.UTF8.GetBytes(text));

@@ -1,0 +1,134 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Input;
+using Avalonia.Headless.XUnit;
+using VelaShell.Core.Data;
+using VelaShell.Core.Models;
+using VelaShell.Services;
+using VelaShell.Services.Ssh;
+using VelaShell.ViewModels;
+using VelaShell.Views;
+
+namespace VelaShell.Tests;
+
+public class HostKeyAndAuthTests
+{
+    private static HostKeyPromptViewModel WaitForPrompt(MainWindow window)
+    {
+        Loopback.WaitUntil(() => window.OwnedWindows.OfType<HostKeyPromptView>().Any());
+        return (HostKeyPromptViewModel)window.OwnedWindows.OfType<HostKeyPromptView>().Single().DataContext!;
+    }
+
+    [AvaloniaFact]
+    public void The_first_connect_asks_for_the_key_trusting_it_stops_the_question_and_a_changed_key_asks_again()
+    {
+        var window = Loopback.MainWindow();
+        var settings = Loopback.Service<ISettingsService>().Settings;
+        var knownHosts = Loopback.Service<IKnownHostStore>();
+        settings.ConfirmFirstHostKey = true;
+
+        var connecting = window.ViewModel().Connect(Loopback.Profile());
+        var prompt = WaitForPrompt(window);
+        Assert.False(prompt.IsKeyChanged);
+        Assert.StartsWith("SHA256:", prompt.Fingerprint);
+        Assert.Contains("[SHA256]", prompt.RandomArt);
+        ((ICommand)prompt.TrustPermanentlyCommand).Execute(null);
+        Loopback.WaitUntil(() => !window.ViewModel().Workspace.Documents.Contains(connecting));
+        var trusted = knownHosts.Find(Loopback.Host, Loopback.Port)!;
+        Assert.Equal(prompt.Fingerprint, trusted.Fingerprint);
+
+        Loopback.Connect(window, Loopback.Profile());
+
+        knownHosts.Trust(trusted with { Fingerprint = "SHA256:an-older-key" });
+        connecting = window.ViewModel().Connect(Loopback.Profile());
+        prompt = WaitForPrompt(window);
+        Assert.True(prompt.IsKeyChanged);
+        Assert.Equal("SHA256:an-older-key", prompt.KnownFingerprint);
+        ((ICommand)prompt.CancelCommand).Execute(null);
+        Loopback.WaitUntil(() => connecting.HasError);
+
+        settings.BlockOnHostKeyChange = true;
+        connecting = window.ViewModel().Connect(Loopback.Profile());
+        Loopback.WaitUntil(() => connecting.HasError);
+        Assert.Contains("SHA256:an-older-key", connecting.StatusDetail);
+        Assert.Empty(window.OwnedWindows);
+    }
+
+    [AvaloniaFact]
+    public void Keys_log_in_from_a_file_with_or_without_passphrase_from_the_default_key_and_from_the_agent()
+    {
+        Loopback.MainWindow();
+        var connector = Loopback.Service<SshConnector>();
+        SshSession Login(SessionProfile profile) => Loopback.Await(connector.ConnectAsync(profile, null, CancellationToken.None));
+
+        using (var session = Login(Loopback.Profile(AuthMethod.PrivateKey, password: null, key: "client_ed25519")))
+            Assert.True(session.Client.IsConnected);
+
+        var withPassphrase = Loopback.Profile(AuthMethod.PrivateKey, password: null, key: "client_ed25519_pass");
+        withPassphrase.PrivateKeyPassphrase = "key-pass";
+        using (Login(withPassphrase)) { }
+
+        Loopback.Service<ISettingsService>().Settings.DefaultAuthKey = Path.Combine(Loopback.Dir, "client_ed25519");
+        using (Login(Loopback.Profile(AuthMethod.PrivateKey, password: null))) { }
+
+        Environment.SetEnvironmentVariable("SSH_AUTH_SOCK", Path.Combine(Loopback.Dir, "agent.sock"));
+        using (Login(Loopback.Profile(AuthMethod.Agent, password: null))) { }
+        Environment.SetEnvironmentVariable("SSH_AUTH_SOCK", null);
+        Assert.Throws<InvalidOperationException>(() => Login(Loopback.Profile(AuthMethod.Agent, password: null)));
+    }
+
+    [AvaloniaFact]
+    public void Connections_go_through_the_socks5_proxy_and_a_jump_host()
+    {
+        Loopback.MainWindow();
+        var connector = Loopback.Service<SshConnector>();
+        var settings = Loopback.Service<ISettingsService>().Settings;
+        (settings.ProxyType, settings.ProxyUrl, settings.ProxyPort) = (ProxyKind.Socks5, "127.0.0.1", 1080);
+        using (var session = Loopback.Await(connector.ConnectAsync(Loopback.Profile(), null, CancellationToken.None)))
+            Assert.Equal(Renci.SshNet.ProxyTypes.Socks5, session.Client.ConnectionInfo.ProxyType);
+        settings.ProxyPort = FreePort();
+        Assert.ThrowsAny<Exception>(() => Loopback.Await(connector.ConnectAsync(Loopback.Profile(), null, CancellationToken.None)));
+        settings.ProxyType = ProxyKind.None;
+
+        var jump = Loopback.Profile();
+        Loopback.Service<ISessionRepository>().Save([jump]);
+        var target = Loopback.Profile(AuthMethod.PrivateKey, password: null, key: "client_ed25519");
+        target.JumpHostId = jump.Id;
+        using var carried = Loopback.Await(connector.ConnectAsync(target, null, CancellationToken.None));
+        Assert.NotEqual(Loopback.Port, carried.Client.ConnectionInfo.Port);
+        Assert.Equal("velatest", carried.Client.RunCommand("whoami").Result.Trim());
+        Loopback.Service<ISessionRepository>().Delete([jump.Id]);
+    }
+
+    [AvaloniaFact]
+    public void Cancel_stops_a_connect_that_hangs_and_retry_starts_it_again()
+    {
+        var window = Loopback.MainWindow();
+        var silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        var profile = Loopback.Profile();
+        profile.Port = ((IPEndPoint)silent.LocalEndpoint).Port;
+
+        var connecting = window.ViewModel().Connect(profile);
+        Loopback.WaitUntil(() => connecting.IsConnecting);
+        connecting.Cancel();
+        Loopback.WaitUntil(() => connecting.HasError);
+        Assert.False(connecting.IsConnecting);
+        Assert.Equal(Core.Resources.Strings.Get("Connecting_Cancelled"), connecting.StatusTitle);
+
+        connecting.Retry();
+        Assert.True(connecting.IsConnecting);
+        window.ViewModel().Workspace.RequestClose(connecting);
+        Loopback.WaitUntil(() => !connecting.IsConnecting);
+        silent.Stop();
+    }
+
+    internal static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+}
