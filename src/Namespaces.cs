@@ -8,3 +8,18 @@ namespace VelaShell.Plugin.Sdk.ShellInternal.Docking
 {
     internal static class ShellInternalDockingNamespace;
 }
+
+namespace VelaShell.Core.Commands
+{
+    internal static class CommandsNamespace;
+}
+
+namespace VelaShell.Core.Profiles
+{
+    internal static class ProfilesNamespace;
+}
+
+namespace VelaShell.Core.Sessions
+{
+    internal static class SessionsNamespace;
+}

@@ -94,7 +94,7 @@ public sealed class ConnectionDiagnosticsViewModel : ReactiveObject
                 && await RunStepAsync(3, async () =>
                 {
                     using var session = await _connector.ConnectAsync(_profile, null, CancellationToken.None);
-                    return session.Client.ConnectionInfo.CurrentHostKeyAlgorithm;
+                    return session.Client.ConnectionInfo.CurrentHostKeyAlgorithm ?? "";
                 });
         }
         finally

@@ -67,7 +67,7 @@ public sealed class MainWindowViewModel : ReactiveObject
         StatusBar.IsConnected = terminal?.IsConnected == true;
         StatusBar.ConnectionInfo = profile is null ? "" : $"{profile.Username}@{profile.Host}:{profile.Port}";
         StatusBar.Latency = terminal?.Latency is { } latency ? $"{latency.TotalMilliseconds:0} ms" : "";
-        StatusBar.ServerInfo = terminal?.IsConnected == true ? terminal.Session.Client.ConnectionInfo.ServerVersion : "";
+        StatusBar.ServerInfo = terminal?.IsConnected == true ? terminal.Session.Client.ConnectionInfo.ServerVersion ?? "" : "";
         StatusBar.SessionInfo = terminal?.ConnectionError ?? "";
     }
 }

@@ -1,6 +1,13 @@
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
+using Avalonia.Platform.Storage;
+using ReactiveUI.Primitives;
+using VelaShell.Core.Credentials;
+using VelaShell.Core.Data;
+using VelaShell.Core.Import;
+using VelaShell.Core.Resources;
+using VelaShell.Presentation.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
 using VelaShell.Services;
 using VelaShell.Services.Ssh;
@@ -27,7 +34,7 @@ public partial class MainWindow : Window
     private void ProxySettings_Click(object? sender, RoutedEventArgs e) =>
         new Window
         {
-            Title = Core.Resources.Strings.Get("SetProxy_Title"),
+            Title = Strings.Get("SetProxy_Title"),
             Width = 640,
             Height = 720,
             WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -57,5 +64,62 @@ public partial class MainWindow : Window
         {
             DataContext = new ConnectionDiagnosticsViewModel(profile, Services.GetRequiredService<SshConnector>())
         }.Show(this);
+    }
+
+    /// <summary>Opens the import dialog; an encrypted export file asks for its passphrase over it.</summary>
+    private void Import_Click(object? sender, RoutedEventArgs e)
+    {
+        var dialog = new SessionImportView();
+        dialog.DataContext = new SessionImportViewModel(Services.GetRequiredService<ISessionRepository>(), () => AskPassphraseAsync(dialog));
+        dialog.ShowDialog(this);
+    }
+
+    private void Export_Click(object? sender, RoutedEventArgs e)
+    {
+        if (ViewModel?.Sidebar.Selected is not { Count: > 0 } sessions)
+            return;
+        var dialog = new SessionExportView();
+        var vm = new SessionExportViewModel(sessions, async format =>
+            (await dialog.StorageProvider.SaveFilePickerAsync(new FilePickerSaveOptions
+            {
+                Title = Strings.Get("SessExport_Title"),
+                SuggestedFileName = "velashell-sessions." + format.ToString().ToLowerInvariant(),
+                DefaultExtension = format.ToString().ToLowerInvariant()
+            }))?.TryGetLocalPath());
+        vm.Exported += _ => dialog.PostClose(true);
+        dialog.DataContext = vm;
+        dialog.ShowDialog(this);
+    }
+
+    private void BatchEdit_Click(object? sender, RoutedEventArgs e)
+    {
+        if (ViewModel?.Sidebar.Selected is not { Count: > 0 } sessions)
+            return;
+        var dialog = new SessionBatchEditView();
+        var vm = new SessionBatchEditViewModel(sessions, Services.GetRequiredService<ISessionRepository>(), Services.GetRequiredService<ISharedCredentialStore>());
+        vm.ApplyCommand.Subscribe(_ => dialog.PostClose(true));
+        vm.CancelCommand.Subscribe(_ => dialog.PostClose());
+        dialog.DataContext = vm;
+        dialog.ShowDialog(this);
+    }
+
+    private void Delete_Click(object? sender, RoutedEventArgs e) =>
+        FireAndForget.Run(async () =>
+        {
+            if (ViewModel?.Sidebar.Selected is not { Count: > 0 } sessions)
+                return;
+            if (await MessageDialog.ConfirmAsync(this, Strings.Get("Delete"),
+                    Strings.Format("Sidebar_DeleteConfirm", string.Join(", ", sessions.Select(s => s.DisplayName))),
+                    Strings.Get("Delete"), Strings.Get("Cancel"), MessageDialogKind.Warning, destructive: true))
+                Services.GetRequiredService<ISessionRepository>().Delete(sessions.Select(s => s.Id));
+        }, nameof(Delete_Click));
+
+    private static async Task<string?> AskPassphraseAsync(Window owner)
+    {
+        var box = new TextBox { PasswordChar = '•', PlaceholderText = Strings.Get("SessExport_Passphrase") };
+        var content = new StackPanel { Spacing = 8, Children = { new TextBlock { Text = Strings.Get("XImport_PassphrasePrompt") }, box } };
+        return await MessageDialog.ShowCustomAsync(owner, Strings.Get("SessExport_Passphrase"), content, Strings.Get("XImport_Unlock"), Strings.Get("Cancel"), customIsPrimary: true)
+            ? box.Text
+            : null;
     }
 }

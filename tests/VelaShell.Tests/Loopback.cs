@@ -37,6 +37,8 @@ public static class Loopback
     /// <summary>A shown main window of the program in place of the last one, with no tabs, no host key on record and default settings.</summary>
     public static MainWindow MainWindow()
     {
+        // The headless session may run a test on a dispatcher of its own; command results go to that one.
+        ReactiveUI.RxSchedulers.MainThreadScheduler = ReactiveUI.Primitives.Concurrency.AvaloniaScheduler.For(Dispatcher.UIThread);
         TestApp.Current.MainWindow?.Close();
         var workspace = Service<DockWorkspace>();
         foreach (var document in workspace.Documents.ToList())
@@ -101,6 +103,12 @@ public static class Loopback
     {
         WaitUntil(() => task.IsCompleted);
         return task.GetAwaiter().GetResult();
+    }
+
+    public static void Await(Task task)
+    {
+        WaitUntil(() => task.IsCompleted);
+        task.GetAwaiter().GetResult();
     }
 
     public static void Type(TerminalTabViewModel terminal, string text) => terminal.SendInput(Encoding.UTF8.GetBytes(text));
