@@ -55,7 +55,7 @@ public class HostKeyAndAuthTests
     }
 
     [AvaloniaFact]
-    public void Keys_log_in_from_a_file_with_or_without_passphrase_from_the_default_key_and_from_the_agent()
+    public void Logins_by_key_file_with_or_without_passphrase_default_key_shared_credential_and_agent()
     {
         Loopback.MainWindow();
         var connector = Loopback.Service<SshConnector>();
@@ -70,6 +70,13 @@ public class HostKeyAndAuthTests
 
         Loopback.Service<ISettingsService>().Settings.DefaultAuthKey = Path.Combine(Loopback.Dir, "client_ed25519");
         using (Login(Loopback.Profile(AuthMethod.PrivateKey, password: null))) { }
+
+        var shared = Guid.NewGuid();
+        File.WriteAllText(AppPaths.FileIn("credentials.json"),
+            $$"""[{"Id":"{{shared}}","Name":"team","Username":"{{Loopback.User}}","Password":"{{Loopback.Password}}"}]""");
+        var byCredential = Loopback.Profile(password: null);
+        (byCredential.Username, byCredential.Credential) = ("someone-else", Core.Credentials.CredentialReference.ForShared(shared));
+        using (Login(byCredential)) { }
 
         Environment.SetEnvironmentVariable("SSH_AUTH_SOCK", Path.Combine(Loopback.Dir, "agent.sock"));
         using (Login(Loopback.Profile(AuthMethod.Agent, password: null))) { }
