@@ -1,4 +1,5 @@
 using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
 using VelaShell.Core.Models;
 using VelaShell.Docking;
 
@@ -7,7 +8,7 @@ namespace VelaShell.Tests;
 public class ConnectTests
 {
     [AvaloniaFact]
-    public void A_session_connects_by_password_and_its_terminal_runs_commands()
+    public void A_session_connects_by_password_and_its_terminal_runs_commands_with_the_terminal_settings()
     {
         var window = Loopback.MainWindow();
         var terminal = Loopback.Connect(window, Loopback.Profile());
@@ -17,6 +18,13 @@ public class ConnectTests
         Loopback.Type(terminal, "echo hel''lo; ls /\n");
         Loopback.ReadUntil(window, terminal, "hello");
         Loopback.ReadUntil(window, terminal, "etc");
+
+        var settings = Loopback.Service<VelaShell.Services.ISettingsService>().Settings;
+        (settings.TerminalFontSize, settings.TerminalBackground, settings.TerminalPadding) = (15, "#102030", 4);
+        var control = window.GetVisualDescendants().OfType<Iciclecreek.Terminal.TerminalControl>().Single();
+        Assert.Equal(15, control.FontSize);
+        Assert.Equal(Avalonia.Media.Color.Parse("#102030"), ((Avalonia.Media.ISolidColorBrush)control.Background!).Color);
+        Assert.Equal(new Avalonia.Thickness(4), control.Padding);
 
         window.ViewModel().Workspace.RequestClose(window.ViewModel().Workspace.Documents.OfType<TerminalDocument>().Single());
         Assert.False(terminal.IsConnected);

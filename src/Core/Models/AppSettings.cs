@@ -23,6 +23,13 @@ public sealed class AppSettings : ReactiveObject
     private string _proxyUsername = "";
     private string _proxyPassword = "";
     private bool _disableDnsHost = true;
+    private string _terminalFont = "Cascadia Mono, DejaVu Sans Mono, Liberation Mono, monospace";
+    private double _terminalFontSize = 13;
+    private double _terminalPadding = 6;
+    private string _terminalForeground = "#E6E8EC";
+    private string _terminalBackground = "#1B1D23";
+    private string _terminalCursorColor = "#E6E8EC";
+    private string _terminalSelectionColor = "#553A3466";
 
     public bool MultiRowTabs { get => _multiRowTabs; set => this.RaiseAndSetIfChanged(ref _multiRowTabs, value); }
     public bool ConfirmFirstHostKey { get => _confirmFirstHostKey; set => this.RaiseAndSetIfChanged(ref _confirmFirstHostKey, value); }
@@ -39,4 +46,12 @@ public sealed class AppSettings : ReactiveObject
 
     /// <summary>Host names go to the proxy unresolved, so the proxy resolves them.</summary>
     public bool DisableDnsHost { get => _disableDnsHost; set => this.RaiseAndSetIfChanged(ref _disableDnsHost, value); }
+
+    public string TerminalFont { get => _terminalFont; set => this.RaiseAndSetIfChanged(ref _terminalFont, value); }
+    public double TerminalFontSize { get => _terminalFontSize; set => this.RaiseAndSetIfChanged(ref _terminalFontSize, value); }
+    public double TerminalPadding { get => _terminalPadding; set => this.RaiseAndSetIfChanged(ref _terminalPadding, value); }
+    public string TerminalForeground { get => _terminalForeground; set => this.RaiseAndSetIfChanged(ref _terminalForeground, value); }
+    public string TerminalBackground { get => _terminalBackground; set => this.RaiseAndSetIfChanged(ref _terminalBackground, value); }
+    public string TerminalCursorColor { get => _terminalCursorColor; set => this.RaiseAndSetIfChanged(ref _terminalCursorColor, value); }
+    public string TerminalSelectionColor { get => _terminalSelectionColor; set => this.RaiseAndSetIfChanged(ref _terminalSelectionColor, value); }
 }
