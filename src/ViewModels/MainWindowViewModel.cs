@@ -29,6 +29,11 @@ public sealed class MainWindowViewModel : ReactiveObject
             if (e.PropertyName == nameof(DockWorkspace.ActiveDocument))
                 FollowActiveTerminal();
         };
+        statusBar.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(StatusBarViewModel.CurrentEncoding) && _activeTerminal is { } terminal)
+                terminal.EncodingName = statusBar.CurrentEncoding;
+        };
     }
 
     public DockWorkspace Workspace { get; }
@@ -69,5 +74,8 @@ public sealed class MainWindowViewModel : ReactiveObject
         StatusBar.Latency = terminal?.Latency is { } latency ? $"{latency.TotalMilliseconds:0} ms" : "";
         StatusBar.ServerInfo = terminal?.IsConnected == true ? terminal.Session.Client.ConnectionInfo.ServerVersion ?? "" : "";
         StatusBar.SessionInfo = terminal?.ConnectionError ?? "";
+        StatusBar.Uptime = terminal?.IsConnected == true ? (DateTime.Now - terminal.Session.ConnectedAt).ToString(@"hh\:mm") : "";
+        if (terminal is not null)
+            StatusBar.CurrentEncoding = terminal.EncodingName;
     }
 }

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Text;
 using Avalonia;
 using Avalonia.Media;
 using Avalonia.Media.Immutable;
@@ -23,6 +24,11 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
     private string _connectionError = "";
     private SyncInputChannel? _syncChannel;
     private bool _disposed;
+    private Encoding _encoding = Encoding.UTF8;
+    private string _encodingName = "UTF-8";
+    private Decoder _decoder = Encoding.UTF8.GetDecoder();
+
+    static TerminalTabViewModel() => Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
     private TerminalTabViewModel(SshSession session, ShellStream shell)
     {
@@ -61,8 +67,24 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
     public DockTabIcon? SessionIcon { get; }
     public ResourceMonitorViewModel? ResourceMonitor { get; }
 
-    /// <summary>What the shell prints, for the terminal view to read.</summary>
-    public Stream Output => _shell;
+    /// <summary>What the shell prints, as UTF-8 for the terminal view to read.</summary>
+    public Stream Output => _output ??= new OutputStream(this);
+
+    private Stream? _output;
+
+    /// <summary>The character set the remote side speaks; the terminal view always sees UTF-8.</summary>
+    public string EncodingName
+    {
+        get => _encodingName;
+        set
+        {
+            if (value == _encodingName)
+                return;
+            _encoding = Encoding.GetEncoding(value);
+            _decoder = _encoding.GetDecoder();
+            this.RaiseAndSetIfChanged(ref _encodingName, value);
+        }
+    }
 
     public SessionStatus ConnectionStatus
     {
@@ -126,8 +148,38 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
     {
         if (!IsConnected)
             return;
-        _shell.Write(data);
+        _shell.Write(_encoding is UTF8Encoding ? data : Encoding.Convert(Encoding.UTF8, _encoding, data.ToArray()));
         _shell.Flush();
+    }
+
+    /// <summary>Reads what the shell printed and re-encodes it as UTF-8 from the encoding in force when it arrived.</summary>
+    private int ReadOutput(Span<byte> buffer)
+    {
+        var raw = new byte[Math.Max(1, buffer.Length / 3)];
+        var count = _shell.Read(raw, 0, raw.Length);
+        if (_encoding is UTF8Encoding)
+        {
+            raw.AsSpan(0, count).CopyTo(buffer);
+            return count;
+        }
+        var chars = new char[count];
+        var decoded = _decoder.GetChars(raw, 0, count, chars, 0);
+        return Encoding.UTF8.GetBytes(chars.AsSpan(0, decoded), buffer);
+    }
+
+    private sealed class OutputStream(TerminalTabViewModel terminal) : Stream
+    {
+        public override bool CanRead => true;
+        public override bool CanSeek => false;
+        public override bool CanWrite => false;
+        public override long Length => throw new NotSupportedException();
+        public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+        public override void Flush() { }
+        public override int Read(byte[] buffer, int offset, int count) => terminal.ReadOutput(buffer.AsSpan(offset, count));
+        public override int Read(Span<byte> buffer) => terminal.ReadOutput(buffer);
+        public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
+        public override void SetLength(long value) => throw new NotSupportedException();
+        public override void Write(byte[] buffer, int offset, int count) => throw new NotSupportedException();
     }
 
     private void MarkDisconnected(string error)

@@ -49,6 +49,18 @@ public class TerminalJobsTests
     }
 
     [AvaloniaFact]
+    public void The_status_bar_encoding_decodes_what_the_active_terminal_prints()
+    {
+        var window = Loopback.MainWindow();
+        var terminal = Loopback.Connect(window, Loopback.Profile());
+        ((System.Windows.Input.ICommand)window.ViewModel().StatusBar.ChangeEncodingCommand).Execute("GBK");
+        Loopback.WaitUntil(() => terminal.EncodingName == "GBK");
+
+        Loopback.Type(terminal, "printf '\\304\\343\\272\\303\\n'\n");
+        Loopback.ReadUntil(window, terminal, "你好");
+    }
+
+    [AvaloniaFact]
     public void The_tab_title_tooltip_monitor_reads_cpu_memory_disks_and_system()
     {
         var window = Loopback.MainWindow();
