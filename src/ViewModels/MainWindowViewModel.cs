@@ -2,6 +2,7 @@ using System.ComponentModel;
 using ReactiveUI;
 using ReactiveUI.Primitives;
 using VelaShell.Core.Models;
+using VelaShell.Core.Resources;
 using VelaShell.Docking;
 using VelaShell.Presentation.ViewModels;
 using VelaShell.Services.Ssh;
@@ -49,10 +50,27 @@ public sealed class MainWindowViewModel : ReactiveObject
         var document = new ConnectingDocument(profile.DisplayName, $"{profile.Username}@{profile.Host}:{profile.Port}",
             async (progress, cancellationToken) =>
                 new TerminalDocument(await TerminalTabViewModel.OpenAsync(await _connector.ConnectAsync(profile, progress, cancellationToken))));
-        document.Connected += (connecting, terminal) => Workspace.Replace(connecting, terminal);
+        document.Connected += (connecting, opened) =>
+        {
+            Workspace.Replace(connecting, opened);
+            if (opened is TerminalDocument { Terminal: { } terminal })
+                terminal.PropertyChanged += (_, e) =>
+                {
+                    if (e.PropertyName == nameof(TerminalTabViewModel.ConnectionError) && terminal.ConnectionError.Length > 0)
+                        ReportClosed(profile, terminal.ConnectionError);
+                };
+        };
         Workspace.Open(document);
         document.Start();
         return document;
+    }
+
+    /// <summary>A terminal's connection ended without the user closing it: a toast and a notification offer to reconnect.</summary>
+    private void ReportClosed(SessionProfile profile, string error)
+    {
+        Toasts.Show(Strings.Format("Toast_ConnectionClosed", profile.DisplayName), ToastKind.Warning, Strings.Get("Reconnect"), () => Connect(profile));
+        Notifications.Post(profile.DisplayName, Strings.Get("Notify_ConnectionClosed"), error, isWarning: true,
+            Strings.Get("Reconnect"), $"{profile.Username}@{profile.Host}:{profile.Port}", () => Connect(profile));
     }
 
     private void FollowActiveTerminal()

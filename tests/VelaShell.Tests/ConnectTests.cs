@@ -1,4 +1,5 @@
 using Avalonia.Headless.XUnit;
+using ReactiveUI.Primitives;
 using Avalonia.VisualTree;
 using VelaShell.Core.Models;
 using VelaShell.Docking;
@@ -46,5 +47,26 @@ public class ConnectTests
         connecting.Retry();
         Loopback.WaitUntil(() => !window.ViewModel().Workspace.Documents.Contains(connecting));
         Assert.IsType<TerminalDocument>(Assert.Single(window.ViewModel().Workspace.Documents));
+    }
+
+    [AvaloniaFact]
+    public void A_connection_that_ends_by_itself_posts_a_toast_and_a_notification_that_reconnect()
+    {
+        var window = Loopback.MainWindow();
+        var vm = window.ViewModel();
+        vm.Notifications.ClearAllCommand.Execute().Subscribe();
+        var terminal = Loopback.Connect(window, Loopback.Profile());
+        Loopback.Type(terminal, "exit\n");
+        Loopback.WaitUntil(() => vm.Toasts.HasToasts);
+        Assert.False(terminal.IsConnected);
+        var notification = Assert.Single(vm.Notifications.Items);
+        Assert.True(notification.IsWarning && notification.HasAction);
+        Assert.Equal(1, vm.Notifications.UnreadCount);
+
+        ((System.Windows.Input.ICommand)vm.Toasts.RunActionCommand).Execute(vm.Toasts.Toasts.Single());
+        Loopback.WaitUntil(() => vm.Workspace.Documents.OfType<TerminalDocument>().Count(d => d.Terminal!.IsConnected) == 1);
+        ((System.Windows.Input.ICommand)vm.Notifications.OpenCommand).Execute(notification.Id);
+        Loopback.WaitUntil(() => vm.Workspace.Documents.OfType<TerminalDocument>().Count(d => d.Terminal!.IsConnected) == 2);
+        Assert.Equal(0, vm.Notifications.UnreadCount);
     }
 }
