@@ -67,10 +67,10 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
     public DockTabIcon? SessionIcon { get; }
     public ResourceMonitorViewModel? ResourceMonitor { get; }
 
-    /// <summary>What the shell prints, as UTF-8 for the terminal view to read.</summary>
-    public Stream Output => _output ??= new OutputStream(this);
+    /// <summary>The shell as the terminal view sees it: reading gives its output as UTF-8, writing is typed input.</summary>
+    public Stream Stream => _stream ??= new TerminalStream(this);
 
-    private Stream? _output;
+    private Stream? _stream;
 
     /// <summary>The character set the remote side speaks; the terminal view always sees UTF-8.</summary>
     public string EncodingName
@@ -167,11 +167,11 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
         return Encoding.UTF8.GetBytes(chars.AsSpan(0, decoded), buffer);
     }
 
-    private sealed class OutputStream(TerminalTabViewModel terminal) : Stream
+    private sealed class TerminalStream(TerminalTabViewModel terminal) : Stream
     {
         public override bool CanRead => true;
         public override bool CanSeek => false;
-        public override bool CanWrite => false;
+        public override bool CanWrite => true;
         public override long Length => throw new NotSupportedException();
         public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
         public override void Flush() { }
@@ -179,7 +179,8 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
         public override int Read(Span<byte> buffer) => terminal.ReadOutput(buffer);
         public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
         public override void SetLength(long value) => throw new NotSupportedException();
-        public override void Write(byte[] buffer, int offset, int count) => throw new NotSupportedException();
+        public override void Write(byte[] buffer, int offset, int count) => terminal.SendInput(buffer.AsSpan(offset, count));
+        public override void Write(ReadOnlySpan<byte> buffer) => terminal.SendInput(buffer);
     }
 
     private void MarkDisconnected(string error)

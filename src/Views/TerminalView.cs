@@ -74,28 +74,13 @@ public sealed class TerminalView : UserControl
     {
         public event EventHandler<PtyExitedEventArgs>? ProcessExited { add { } remove { } }
 
-        public Stream ReaderStream => terminal.Output;
-        public Stream WriterStream { get; } = new InputStream(terminal);
+        public Stream ReaderStream => terminal.Stream;
+        public Stream WriterStream => terminal.Stream;
         public int Pid => 0;
         public int ExitCode => 0;
         public bool WaitForExit(int milliseconds) => !terminal.IsConnected;
         public void Kill() => terminal.Dispose();
         public void Resize(int cols, int rows) => terminal.Resize(cols, rows);
         public void Dispose() { }
-    }
-
-    private sealed class InputStream(TerminalTabViewModel terminal) : Stream
-    {
-        public override bool CanRead => false;
-        public override bool CanSeek => false;
-        public override bool CanWrite => true;
-        public override long Length => throw new NotSupportedException();
-        public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
-        public override void Flush() { }
-        public override int Read(byte[] buffer, int offset, int count) => throw new NotSupportedException();
-        public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
-        public override void SetLength(long value) => throw new NotSupportedException();
-        public override void Write(byte[] buffer, int offset, int count) => terminal.SendInput(buffer.AsSpan(offset, count));
-        public override void Write(ReadOnlySpan<byte> buffer) => terminal.SendInput(buffer);
     }
 }
