@@ -1,7 +1,11 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Windows.Input;
+using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
 using VelaShell.Core.Data;
 using VelaShell.Core.Models;
 using VelaShell.Services;
@@ -108,25 +112,33 @@ public class HostKeyAndAuthTests
     }
 
     [AvaloniaFact]
-    public void Cancel_stops_a_connect_that_hangs_and_retry_starts_it_again()
+    public void The_connecting_tab_cancels_a_connect_that_hangs_retries_it_and_closes()
     {
         var window = Loopback.MainWindow();
         var silent = new TcpListener(IPAddress.Loopback, 0);
         silent.Start();
         var profile = Loopback.Profile();
         profile.Port = ((IPEndPoint)silent.LocalEndpoint).Port;
-
         var connecting = window.ViewModel().Connect(profile);
+        void Click(string key)
+        {
+            Dispatcher.UIThread.RunJobs();
+            window.GetVisualDescendants().OfType<ConnectingDocumentView>().Single().GetVisualDescendants().OfType<Button>()
+                .Single(b => b.IsEffectivelyVisible && b.GetVisualDescendants().OfType<TextBlock>().Any(t => t.Text == Core.Resources.Strings.Get(key)))
+                .RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        }
+
         Loopback.WaitUntil(() => connecting.IsConnecting);
-        connecting.Cancel();
+        Click("Cancel");
         Loopback.WaitUntil(() => connecting.HasError);
-        Assert.False(connecting.IsConnecting);
         Assert.Equal(Core.Resources.Strings.Get("Connecting_Cancelled"), connecting.StatusTitle);
 
-        connecting.Retry();
+        Click("Reconnect");
         Assert.True(connecting.IsConnecting);
-        window.ViewModel().Workspace.RequestClose(connecting);
-        Loopback.WaitUntil(() => !connecting.IsConnecting);
+        Click("Cancel");
+        Loopback.WaitUntil(() => connecting.HasError);
+        Click("CloseTab");
+        Assert.Empty(window.ViewModel().Workspace.Documents);
         silent.Stop();
     }
 
