@@ -34,6 +34,8 @@ public sealed class MainWindowViewModel : ReactiveObject
         {
             if (e.PropertyName == nameof(StatusBarViewModel.CurrentEncoding) && _activeTerminal is { } terminal)
                 terminal.EncodingName = statusBar.CurrentEncoding;
+            else if (e.PropertyName == nameof(StatusBarViewModel.IsMonitorOpen))
+                this.RaisePropertyChanged(nameof(Monitor));
         };
     }
 
@@ -43,6 +45,9 @@ public sealed class MainWindowViewModel : ReactiveObject
     public ToastHostViewModel Toasts { get; }
     public NotificationPanelViewModel Notifications { get; }
     public ReactiveCommand<RxVoid, RxVoid> ToggleNotificationsCommand { get; }
+
+    /// <summary>The active terminal's resource monitor while the status bar shows it.</summary>
+    public ResourceMonitorViewModel? Monitor => StatusBar.IsMonitorOpen && _activeTerminal?.IsConnected == true ? _activeTerminal.ResourceMonitor : null;
 
     /// <summary>Opens a connecting tab for the session; once connected, its terminal tab takes the place.</summary>
     public ConnectingDocument Connect(SessionProfile profile)
@@ -95,5 +100,6 @@ public sealed class MainWindowViewModel : ReactiveObject
         StatusBar.Uptime = terminal?.IsConnected == true ? (DateTime.Now - terminal.Session.ConnectedAt).ToString(@"hh\:mm") : "";
         if (terminal is not null)
             StatusBar.CurrentEncoding = terminal.EncodingName;
+        this.RaisePropertyChanged(nameof(Monitor));
     }
 }

@@ -61,16 +61,22 @@ public class TerminalJobsTests
     }
 
     [AvaloniaFact]
-    public void The_tab_title_tooltip_monitor_reads_cpu_memory_disks_and_system()
+    public void The_status_bar_monitor_shows_cpu_memory_disks_and_system_of_the_active_terminal()
     {
         var window = Loopback.MainWindow();
+        var statusBar = window.ViewModel().StatusBar;
+        Assert.False(((System.Windows.Input.ICommand)statusBar.ToggleMonitorCommand).CanExecute(null));
         var monitor = Loopback.Connect(window, Loopback.Profile()).ResourceMonitor!;
-        Loopback.WaitUntil(() => { _ = monitor.RefreshAsync(); return monitor.IsAvailable; });
+        Loopback.WaitUntil(() => ((System.Windows.Input.ICommand)statusBar.ToggleMonitorCommand).CanExecute(null));
+        ((System.Windows.Input.ICommand)statusBar.ToggleMonitorCommand).Execute(null);
+        Loopback.WaitUntil(() => window.GetVisualDescendants().OfType<ResourceMonitorView>().Any(v => v.DataContext == monitor) && monitor.IsAvailable);
 
         Assert.InRange(monitor.RamPercent, 0.1, 100);
         Assert.NotEmpty(monitor.Disks);
         Assert.NotEmpty(monitor.KernelVersion);
         Assert.Contains("CPU", monitor.CpuLabel);
+        ((System.Windows.Input.ICommand)statusBar.ToggleMonitorCommand).Execute(null);
+        Loopback.WaitUntil(() => !window.GetVisualDescendants().OfType<ResourceMonitorView>().Any());
     }
 
     [AvaloniaFact]

@@ -22,7 +22,7 @@ public sealed class StatusBarViewModel : ReactiveObject
     public StatusBarViewModel()
     {
         BackgroundActivities.CollectionChanged += (_, _) => RaiseActivityChanged();
-        ToggleMonitorCommand = ReactiveCommand.Create(() => { IsMonitorOpen = !IsMonitorOpen; });
+        ToggleMonitorCommand = ReactiveCommand.Create(() => { IsMonitorOpen = !IsMonitorOpen; }, this.WhenAnyValue(x => x.IsConnected));
         ChangeEncodingCommand = ReactiveCommand.Create<string>(encoding => CurrentEncoding = encoding);
     }
 
