@@ -97,6 +97,8 @@ public sealed class MainWindowViewModel : ReactiveObject
         StatusBar.Latency = terminal?.Latency is { } latency ? $"{latency.TotalMilliseconds:0} ms" : "";
         StatusBar.ServerInfo = terminal?.IsConnected == true ? terminal.Session.Client.ConnectionInfo.ServerVersion ?? "" : "";
         StatusBar.SessionInfo = terminal?.ConnectionError ?? "";
+        StatusBar.TerminalSize = terminal?.TerminalSize ?? "";
+        StatusBar.ShellName = terminal?.ShellName ?? "";
         StatusBar.Uptime = terminal?.IsConnected == true ? (DateTime.Now - terminal.Session.ConnectedAt).ToString(@"hh\:mm") : "";
         if (terminal is not null)
             StatusBar.CurrentEncoding = terminal.EncodingName;

@@ -26,6 +26,7 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
     private bool _disposed;
     private Encoding _encoding = Encoding.UTF8;
     private string _encodingName = "UTF-8";
+    private string _terminalSize = "120×32";
     private Decoder _decoder = Encoding.UTF8.GetDecoder();
 
     static TerminalTabViewModel() => Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
@@ -51,8 +52,10 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
     {
         try
         {
-            var shell = await Task.Run(() => session.Client.CreateShellStream("xterm-256color", 120, 32, 0, 0, 65536));
-            return new TerminalTabViewModel(session, shell);
+            var (shell, shellName) = await Task.Run(() => (
+                session.Client.CreateShellStream("xterm-256color", 120, 32, 0, 0, 65536),
+                Path.GetFileName(session.Client.RunCommand("echo $SHELL").Result.Trim())));
+            return new TerminalTabViewModel(session, shell) { ShellName = shellName };
         }
         catch
         {
@@ -62,6 +65,8 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
     }
 
     public SshSession Session { get; }
+    public string ShellName { get; private init; } = "";
+    public string TerminalSize { get => _terminalSize; private set => this.RaiseAndSetIfChanged(ref _terminalSize, value); }
     public string Title { get; }
     public IBrush AccentBrush { get; }
     public DockTabIcon? SessionIcon { get; }
@@ -140,8 +145,10 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
 
     public void Resize(int columns, int rows)
     {
-        if (IsConnected)
-            _shell.ChangeWindowSize((uint)columns, (uint)rows, 0, 0);
+        if (!IsConnected)
+            return;
+        _shell.ChangeWindowSize((uint)columns, (uint)rows, 0, 0);
+        Dispatcher.UIThread.Post(() => TerminalSize = $"{columns}×{rows}");
     }
 
     private void Write(ReadOnlySpan<byte> data)

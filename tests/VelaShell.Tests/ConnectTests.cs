@@ -16,6 +16,7 @@ public class ConnectTests
 
         Assert.True(terminal.IsConnected);
         Assert.True(window.ViewModel().StatusBar.IsConnected);
+        Assert.Equal("bash", window.ViewModel().StatusBar.ShellName);
         Loopback.Type(terminal, "echo hel''lo; ls /\n");
         Loopback.ReadUntil(window, terminal, "hello");
         Loopback.ReadUntil(window, terminal, "etc");
