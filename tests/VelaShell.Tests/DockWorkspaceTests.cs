@@ -23,44 +23,28 @@ public class DockWorkspaceTests
         return (window, workspace, tabs);
     }
 
-    private static DockTabItemBase TabOf(MainWindow window, DockTabViewModel document)
-    {
-        Dispatcher.UIThread.RunJobs();
-        return window.GetVisualDescendants().OfType<DockTabItemBase>().Single(t => t.DataContext == document);
-    }
-
-    /// <summary>Clicks the item of the tab's context menu whose header is the text of <paramref name="key"/>.</summary>
-    private static void Menu(MainWindow window, DockTabViewModel document, string key)
-    {
-        var items = TabOf(window, document).ContextMenu!.Items.OfType<MenuItem>().ToList();
-        for (var i = 0; i < items.Count; i++)
-            items.AddRange(items[i].Items.OfType<MenuItem>());
-        items.First(m => (string?)m.Header == Strings.Get(key)).RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
-        Dispatcher.UIThread.RunJobs();
-    }
-
     [AvaloniaFact]
     public void Close_commands_of_a_tab_close_the_others_the_left_the_right_and_all_but_pinned_tabs()
     {
         var (window, workspace, tabs) = OpenFour();
 
-        Menu(window, tabs[3], "Dock_PinTab");
+        Loopback.TabMenu(window, tabs[3], "Dock_PinTab");
         Assert.Equal(tabs[3], workspace.Documents.First());
-        Assert.True(TabOf(window, tabs[3]).GetVisualDescendants().OfType<Button>().Where(b => b.IsVisible).Select(ToolTip.GetTip).Single() is not null);
+        Assert.True(Loopback.TabOf(window, tabs[3]).GetVisualDescendants().OfType<Button>().Where(b => b.IsVisible).Select(ToolTip.GetTip).Single() is not null);
 
-        Menu(window, tabs[1], "Dock_CloseLeft");
+        Loopback.TabMenu(window, tabs[1], "Dock_CloseLeft");
         Assert.Equal([tabs[3], tabs[1], tabs[2]], workspace.Documents);
-        Menu(window, tabs[1], "Dock_CloseRight");
+        Loopback.TabMenu(window, tabs[1], "Dock_CloseRight");
         Assert.Equal([tabs[3], tabs[1]], workspace.Documents);
 
         workspace.Open(tabs[0]);
-        Menu(window, tabs[0], "Dock_CloseOthers");
+        Loopback.TabMenu(window, tabs[0], "Dock_CloseOthers");
         Assert.Equal([tabs[3], tabs[0]], workspace.Documents);
-        Menu(window, tabs[0], "Dock_CloseAll");
+        Loopback.TabMenu(window, tabs[0], "Dock_CloseAll");
         Assert.Equal([tabs[3]], workspace.Documents);
 
-        Menu(window, tabs[3], "Dock_UnpinTab");
-        Menu(window, tabs[3], "Dock_Close");
+        Loopback.TabMenu(window, tabs[3], "Dock_UnpinTab");
+        Loopback.TabMenu(window, tabs[3], "Dock_Close");
         Assert.Empty(workspace.Documents);
     }
 
@@ -70,30 +54,30 @@ public class DockWorkspaceTests
         var (window, workspace, tabs) = OpenFour();
         var control = window.GetVisualDescendants().OfType<DockWorkspaceControl>().Single();
 
-        Menu(window, tabs[1], "Dock_SplitHorizontal");
+        Loopback.TabMenu(window, tabs[1], "Dock_SplitHorizontal");
         Assert.Equal(2, workspace.Panes.Count());
         Assert.Equal(Avalonia.Layout.Orientation.Horizontal, Assert.IsType<DockSplit>(workspace.Root).Orientation);
         Assert.Equal(2, control.GetVisualDescendants().OfType<DockPanel>().Count());
 
-        Menu(window, tabs[1], "Dock_ToggleMaximizePane");
+        Loopback.TabMenu(window, tabs[1], "Dock_ToggleMaximizePane");
         Assert.Single(control.GetVisualDescendants().OfType<DockPanel>());
-        Assert.Equal(tabs[1], TabOf(window, tabs[1]).DataContext);
-        Menu(window, tabs[1], "Dock_ToggleMaximizePane");
+        Assert.Equal(tabs[1], Loopback.TabOf(window, tabs[1]).DataContext);
+        Loopback.TabMenu(window, tabs[1], "Dock_ToggleMaximizePane");
         Assert.Equal(2, control.GetVisualDescendants().OfType<DockPanel>().Count());
 
-        Menu(window, tabs[1], "Dock_Close");
+        Loopback.TabMenu(window, tabs[1], "Dock_Close");
         Assert.IsType<DockPane>(workspace.Root);
 
-        Menu(window, tabs[0], "Dock_TabsLeft");
+        Loopback.TabMenu(window, tabs[0], "Dock_TabsLeft");
         Assert.Equal(Dock.Left, DockPanel.GetDock(control.GetVisualDescendants().OfType<DockPanel>().Single().Children[0]));
-        Menu(window, tabs[0], "Dock_TabsRight");
+        Loopback.TabMenu(window, tabs[0], "Dock_TabsRight");
         Assert.Equal(Dock.Right, DockPanel.GetDock(control.GetVisualDescendants().OfType<DockPanel>().Single().Children[0]));
-        Menu(window, tabs[0], "Dock_TabsTop");
+        Loopback.TabMenu(window, tabs[0], "Dock_TabsTop");
 
         var multiRow = workspace.MultiRowTabs;
-        Menu(window, tabs[0], "Dock_MultiRowTabs");
+        Loopback.TabMenu(window, tabs[0], "Dock_MultiRowTabs");
         Assert.Equal(!multiRow, Loopback.Service<Services.ISettingsService>().Settings.MultiRowTabs);
         Assert.Equal(!multiRow, control.GetVisualDescendants().OfType<WrapPanel>().Any());
-        Assert.Equal(!multiRow, TabOf(window, tabs[0]).FindNameScope()!.Find<MenuItem>("MultiRowTabsMenuItem")!.IsChecked);
+        Assert.Equal(!multiRow, Loopback.TabOf(window, tabs[0]).FindNameScope()!.Find<MenuItem>("MultiRowTabsMenuItem")!.IsChecked);
     }
 }

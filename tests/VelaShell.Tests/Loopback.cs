@@ -111,5 +111,22 @@ public static class Loopback
         task.GetAwaiter().GetResult();
     }
 
+    /// <summary>Clicks the item of a tab's context menu whose header is the text of <paramref name="key"/>.</summary>
+    public static void TabMenu(MainWindow window, VelaShell.Docking.ViewModels.DockTabViewModel document, string key)
+    {
+        var items = TabOf(window, document).ContextMenu!.Items.OfType<Avalonia.Controls.MenuItem>().ToList();
+        for (var i = 0; i < items.Count; i++)
+            items.AddRange(items[i].Items.OfType<Avalonia.Controls.MenuItem>());
+        items.First(m => (string?)m.Header == Core.Resources.Strings.Get(key))
+            .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Avalonia.Controls.MenuItem.ClickEvent));
+        Dispatcher.UIThread.RunJobs();
+    }
+
+    public static VelaShell.Docking.Controls.DockTabItemBase TabOf(MainWindow window, VelaShell.Docking.ViewModels.DockTabViewModel document)
+    {
+        Dispatcher.UIThread.RunJobs();
+        return window.GetVisualDescendants().OfType<VelaShell.Docking.Controls.DockTabItemBase>().Single(t => t.DataContext == document);
+    }
+
     public static void Type(TerminalTabViewModel terminal, string text) => terminal.SendInput(Encoding.UTF8.GetBytes(text));
 }

@@ -14,15 +14,6 @@ namespace VelaShell.Tests;
 
 public class TerminalJobsTests
 {
-    private static void TabMenu(MainWindow window, TerminalDocument document, string key)
-    {
-        Dispatcher.UIThread.RunJobs();
-        var tab = window.GetVisualDescendants().OfType<DockTabItem>().Single(t => t.DataContext == document);
-        var items = tab.ContextMenu!.Items.OfType<MenuItem>().ToList();
-        items.AddRange(items[0].Items.OfType<MenuItem>());
-        items.First(m => (string?)m.Header == Strings.Get(key)).RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
-    }
-
     [AvaloniaFact]
     public void Input_typed_into_one_terminal_of_a_sync_channel_reaches_every_terminal_of_it()
     {
@@ -31,15 +22,15 @@ public class TerminalJobsTests
         var second = Loopback.Connect(window, Loopback.Profile());
         var documents = window.ViewModel().Workspace.Documents.OfType<TerminalDocument>().ToList();
         window.ViewModel().Workspace.Split(documents[1], Avalonia.Layout.Orientation.Horizontal);
-        TabMenu(window, documents[0], "SyncInput_JoinChannelA");
-        TabMenu(window, documents[1], "SyncInput_JoinChannelA");
+        Loopback.TabMenu(window, documents[0], "SyncInput_JoinChannelA");
+        Loopback.TabMenu(window, documents[1], "SyncInput_JoinChannelA");
         Assert.Equal("A", second.SyncChannelLabel);
 
         Loopback.Type(first, "echo sync-$((6*7))\n");
         Loopback.ReadUntil(window, first, "sync-42");
         Loopback.ReadUntil(window, second, "sync-42");
 
-        TabMenu(window, documents[1], "SyncInput_LeaveAll");
+        Loopback.TabMenu(window, documents[1], "SyncInput_LeaveAll");
         Assert.False(second.IsInSyncChannel);
         Loopback.Type(first, "echo solo-$((5*5))\n");
         Loopback.ReadUntil(window, first, "solo-25");
