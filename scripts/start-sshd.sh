@@ -2,15 +2,15 @@
 # Starts Debian's OpenSSH server on 127.0.0.1:2222 for tests and tries, as root:
 #   user velatest, password velatest-pw; key $DIR/client_ed25519 (no passphrase) and
 #   $DIR/client_ed25519_pass (passphrase key-pass); an ssh-agent at $DIR/agent.sock holding the first key;
-#   a SOCKS5 proxy (ssh -D) on 127.0.0.1:1080 through the same server.
+#   a SOCKS5 proxy (ssh -D) on 127.0.0.1:1080 through the same server; an HTTP CONNECT proxy (tinyproxy) on 127.0.0.1:8888.
 set -euo pipefail
 DIR=${VELASHELL_SSHD_DIR:-/tmp/velashell-sshd}
 USER_NAME=velatest
 PASSWORD=velatest-pw
 
-if [ ! -x /usr/sbin/sshd ]; then
+if [ ! -x /usr/sbin/sshd ] || [ ! -x /usr/bin/tinyproxy ]; then
     apt-get update -qq
-    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq openssh-server openssh-client >/dev/null
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq openssh-server openssh-client tinyproxy >/dev/null
 fi
 id "$USER_NAME" >/dev/null 2>&1 || useradd -m -s /bin/bash "$USER_NAME"
 echo "$USER_NAME:$PASSWORD" | chpasswd
@@ -52,4 +52,14 @@ for _ in 1 2 3 4 5 6 7 8 9 10; do
         -f -N -D 127.0.0.1:1080 -p 2222 "$USER_NAME@127.0.0.1" 2>/dev/null && break
     sleep 0.5
 done
-echo "sshd on 127.0.0.1:2222 (user $USER_NAME), agent $DIR/agent.sock, SOCKS5 on 127.0.0.1:1080"
+cat > "$DIR/tinyproxy.conf" <<CONF
+Port 8888
+Listen 127.0.0.1
+Allow 127.0.0.1
+ConnectPort 2222
+PidFile "$DIR/tinyproxy.pid"
+CONF
+[ -f "$DIR/tinyproxy.pid" ] && kill "$(cat "$DIR/tinyproxy.pid")" 2>/dev/null && sleep 0.5 || true
+tinyproxy -c "$DIR/tinyproxy.conf" 2>/dev/null
+
+echo "sshd on 127.0.0.1:2222 (user $USER_NAME), agent $DIR/agent.sock, SOCKS5 on 127.0.0.1:1080, HTTP proxy on 127.0.0.1:8888"

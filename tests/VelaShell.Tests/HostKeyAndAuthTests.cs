@@ -89,7 +89,7 @@ public class HostKeyAndAuthTests
     }
 
     [AvaloniaFact]
-    public void Connections_go_through_the_socks5_proxy_and_a_jump_host()
+    public void Connections_go_through_the_socks5_and_http_proxies_and_a_jump_host()
     {
         Loopback.MainWindow();
         var connector = Loopback.Service<SshConnector>();
@@ -97,6 +97,9 @@ public class HostKeyAndAuthTests
         (settings.ProxyType, settings.ProxyUrl, settings.ProxyPort) = (ProxyKind.Socks5, "127.0.0.1", 1080);
         using (var session = Loopback.Await(connector.ConnectAsync(Loopback.Profile(), null, CancellationToken.None)))
             Assert.Equal(Renci.SshNet.ProxyTypes.Socks5, session.Client.ConnectionInfo.ProxyType);
+        (settings.ProxyType, settings.ProxyPort) = (ProxyKind.Http, 8888);
+        using (var session = Loopback.Await(connector.ConnectAsync(Loopback.Profile(), null, CancellationToken.None)))
+            Assert.Equal(Renci.SshNet.ProxyTypes.Http, session.Client.ConnectionInfo.ProxyType);
         settings.ProxyPort = FreePort();
         Assert.ThrowsAny<Exception>(() => Loopback.Await(connector.ConnectAsync(Loopback.Profile(), null, CancellationToken.None)));
         settings.ProxyType = ProxyKind.None;
