@@ -59,7 +59,7 @@ Allow 127.0.0.1
 ConnectPort 2222
 PidFile "$DIR/tinyproxy.pid"
 CONF
-[ -f "$DIR/tinyproxy.pid" ] && kill "$(cat "$DIR/tinyproxy.pid")" 2>/dev/null && sleep 0.5 || true
+pkill -x tinyproxy 2>/dev/null && sleep 0.5 || true
 tinyproxy -c "$DIR/tinyproxy.conf" 2>/dev/null
 
 echo "sshd on 127.0.0.1:2222 (user $USER_NAME), agent $DIR/agent.sock, SOCKS5 on 127.0.0.1:1080, HTTP proxy on 127.0.0.1:8888"
