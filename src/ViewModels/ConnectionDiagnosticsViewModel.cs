@@ -39,7 +39,7 @@ public sealed class ConnectionDiagnosticsViewModel : ReactiveObject
         RunCommand = ReactiveCommand.CreateFromTask(RunAsync, this.WhenAnyValue(x => x.IsRunning, running => !running));
     }
 
-    public string Subtitle => $"{_profile.DisplayName} · {_profile.Username}@{_profile.Host}:{_profile.Port}";
+    public string Subtitle => $"{_profile.DisplayName} · {_profile.Target}";
     public ObservableCollection<DiagnosticStepItemViewModel> Steps { get; } = [];
     public ObservableCollection<string> Suggestions { get; } = [];
     public ReactiveCommand<RxVoid, RxVoid> RunCommand { get; }

@@ -52,7 +52,7 @@ public sealed class MainWindowViewModel : ReactiveObject
     /// <summary>Opens a connecting tab for the session; once connected, its terminal tab takes the place.</summary>
     public ConnectingDocument Connect(SessionProfile profile)
     {
-        var document = new ConnectingDocument(profile.DisplayName, $"{profile.Username}@{profile.Host}:{profile.Port}",
+        var document = new ConnectingDocument(profile.DisplayName, profile.Target,
             async (progress, cancellationToken) =>
                 new TerminalDocument(await TerminalTabViewModel.OpenAsync(await _connector.ConnectAsync(profile, progress, cancellationToken))));
         document.Connected += (connecting, opened) =>
@@ -75,7 +75,7 @@ public sealed class MainWindowViewModel : ReactiveObject
     {
         Toasts.Show(Strings.Format("Toast_ConnectionClosed", profile.DisplayName), ToastKind.Warning, Strings.Get("Reconnect"), () => Connect(profile));
         Notifications.Post(profile.DisplayName, Strings.Get("Notify_ConnectionClosed"), error, isWarning: true,
-            Strings.Get("Reconnect"), $"{profile.Username}@{profile.Host}:{profile.Port}", () => Connect(profile));
+            Strings.Get("Reconnect"), profile.Target, () => Connect(profile));
     }
 
     private void FollowActiveTerminal()
@@ -93,7 +93,7 @@ public sealed class MainWindowViewModel : ReactiveObject
         var terminal = _activeTerminal;
         var profile = terminal?.Session.Profile;
         StatusBar.IsConnected = terminal?.IsConnected == true;
-        StatusBar.ConnectionInfo = profile is null ? "" : $"{profile.Username}@{profile.Host}:{profile.Port}";
+        StatusBar.ConnectionInfo = profile?.Target ?? "";
         StatusBar.Latency = terminal?.Latency is { } latency ? $"{latency.TotalMilliseconds:0} ms" : "";
         StatusBar.ServerInfo = terminal?.IsConnected == true ? terminal.Session.Client.ConnectionInfo.ServerVersion ?? "" : "";
         StatusBar.SessionInfo = terminal?.ConnectionError ?? "";

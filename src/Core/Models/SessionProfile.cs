@@ -1,3 +1,4 @@
+using System.Text.Json.Serialization;
 using VelaShell.Core.Credentials;
 
 namespace VelaShell.Core.Models;
@@ -29,7 +30,12 @@ public sealed class SessionProfile
     /// <summary>The saved session that is connected first and carries this one.</summary>
     public Guid? JumpHostId { get; set; }
 
+    [JsonIgnore]
     public string DisplayName => Name.Length > 0 ? Name : $"{Username}@{Host}";
+
+    /// <summary>user@host:port, as the connecting tab and the status bar show it.</summary>
+    [JsonIgnore]
+    public string Target => $"{Username}@{Host}:{Port}";
 
     public SessionProfile Clone() => (SessionProfile)MemberwiseClone();
 }

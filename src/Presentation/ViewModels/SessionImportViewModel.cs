@@ -204,7 +204,7 @@ public sealed class SessionImportItemViewModel : ReactiveObject
     public bool IsConflict => _existing is not null;
     public string Title => _profile.DisplayName;
     public string KindLabel => _profile.AuthMethod.ToString();
-    public string Summary => $"{_profile.Username}@{_profile.Host}:{_profile.Port}";
+    public string Summary => _profile.Target;
     public string? StatusLabel => IsConflict ? Strings.Get("XImport_Exists") : null;
     public string? ConflictReason => IsConflict ? Strings.Format("XImport_ConflictReason", _existing!.DisplayName) : null;
     public bool IsChecked { get => _isChecked; set => this.RaiseAndSetIfChanged(ref _isChecked, value); }
