@@ -27,6 +27,8 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
     private Encoding _encoding = Encoding.UTF8;
     private string _encodingName = "UTF-8";
     private string _terminalSize = "120×32";
+    private byte[] _raw = [];
+    private char[] _chars = [];
     private Decoder _decoder = Encoding.UTF8.GetDecoder();
 
     static TerminalTabViewModel() => Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
@@ -162,16 +164,17 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
     /// <summary>Reads what the shell printed and re-encodes it as UTF-8 from the encoding in force when it arrived.</summary>
     private int ReadOutput(Span<byte> buffer)
     {
-        var raw = new byte[Math.Max(1, buffer.Length / 3)];
-        var count = _shell.Read(raw, 0, raw.Length);
+        var size = Math.Max(1, buffer.Length / 3);
+        if (_raw.Length < size)
+            (_raw, _chars) = (new byte[size], new char[size]);
+        var count = _shell.Read(_raw, 0, size);
         if (_encoding is UTF8Encoding)
         {
-            raw.AsSpan(0, count).CopyTo(buffer);
+            _raw.AsSpan(0, count).CopyTo(buffer);
             return count;
         }
-        var chars = new char[count];
-        var decoded = _decoder.GetChars(raw, 0, count, chars, 0);
-        return Encoding.UTF8.GetBytes(chars.AsSpan(0, decoded), buffer);
+        var decoded = _decoder.GetChars(_raw, 0, count, _chars, 0);
+        return Encoding.UTF8.GetBytes(_chars.AsSpan(0, decoded), buffer);
     }
 
     private sealed class TerminalStream(TerminalTabViewModel terminal) : Stream
