@@ -4,7 +4,7 @@ namespace VelaShell.Services;
 public static class AppPaths
 {
     public static string ConfigDirectory =>
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "VelaShell");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "VelaShell");
 
     public static string LogDirectory => Path.Combine(ConfigDirectory, "logs");
 

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using ReactiveUI;
 using ReactiveUI.Primitives;
+using VelaShell.Core.Data;
 using VelaShell.Core.Models;
 using VelaShell.Core.Resources;
 using VelaShell.Docking;
@@ -13,14 +14,16 @@ namespace VelaShell.ViewModels;
 public sealed class MainWindowViewModel : ReactiveObject
 {
     private readonly SshConnector _connector;
+    private readonly ISessionRepository _sessions;
     private TerminalTabViewModel? _activeTerminal;
 
-    public MainWindowViewModel(DockWorkspace workspace, SidebarViewModel sidebar, SshConnector connector,
+    public MainWindowViewModel(DockWorkspace workspace, SidebarViewModel sidebar, SshConnector connector, ISessionRepository sessions,
         StatusBarViewModel statusBar, ToastHostViewModel toasts, NotificationPanelViewModel notifications)
     {
         Workspace = workspace;
         Sidebar = sidebar;
         _connector = connector;
+        _sessions = sessions;
         StatusBar = statusBar;
         Toasts = toasts;
         Notifications = notifications;
@@ -49,12 +52,12 @@ public sealed class MainWindowViewModel : ReactiveObject
     /// <summary>The active terminal's resource monitor while the status bar shows it.</summary>
     public ResourceMonitorViewModel? Monitor => StatusBar.IsMonitorOpen && _activeTerminal?.IsConnected == true ? _activeTerminal.ResourceMonitor : null;
 
-    /// <summary>Opens a connecting tab for the session; once connected, its terminal tab takes the place.</summary>
+    /// <summary>Opens a connecting tab for the session; each try, Reconnect included, uses the session as saved then.</summary>
     public ConnectingDocument Connect(SessionProfile profile)
     {
         var document = new ConnectingDocument(profile.DisplayName, profile.Target,
             async (progress, cancellationToken) =>
-                new TerminalDocument(await TerminalTabViewModel.OpenAsync(await _connector.ConnectAsync(profile, progress, cancellationToken))));
+                new TerminalDocument(await TerminalTabViewModel.OpenAsync(await _connector.ConnectAsync(_sessions.Find(profile.Id) ?? profile, progress, cancellationToken))));
         document.Connected += (connecting, opened) =>
         {
             Workspace.Replace(connecting, opened);

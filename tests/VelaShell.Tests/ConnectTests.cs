@@ -35,16 +35,20 @@ public class ConnectTests
     }
 
     [AvaloniaFact]
-    public void A_wrong_password_shows_the_error_and_retry_connects_once_it_is_fixed()
+    public void A_wrong_password_shows_the_error_and_retry_connects_with_the_session_as_saved_since()
     {
         var window = Loopback.MainWindow();
         var profile = Loopback.Profile(password: "wrong");
+        var sessions = Loopback.Service<VelaShell.Core.Data.ISessionRepository>();
+        sessions.Save([profile]);
         var connecting = window.ViewModel().Connect(profile);
         Loopback.WaitUntil(() => connecting.HasError);
         Assert.NotEmpty(connecting.StatusDetail);
         Assert.True(connecting.HasConnectionError);
 
-        profile.Password = Loopback.Password;
+        var edited = profile.Clone();
+        edited.Password = Loopback.Password;
+        sessions.Save([edited]);
         connecting.Retry();
         Loopback.WaitUntil(() => !window.ViewModel().Workspace.Documents.Contains(connecting));
         Assert.IsType<TerminalDocument>(Assert.Single(window.ViewModel().Workspace.Documents));

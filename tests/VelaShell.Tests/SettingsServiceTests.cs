@@ -19,6 +19,21 @@ public class SettingsServiceTests
     }
 
     [Fact]
+    public void The_config_folder_is_made_under_XDG_CONFIG_HOME_when_that_folder_does_not_exist_yet()
+    {
+        var fresh = Path.Combine(TestApp.ConfigHome, "fresh-home");
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", fresh);
+        try
+        {
+            Assert.Equal(Path.Combine(fresh, "VelaShell", "settings.json"), AppPaths.SettingsFile);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", TestApp.ConfigHome);
+        }
+    }
+
+    [Fact]
     public void A_damaged_settings_file_starts_with_defaults()
     {
         var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "settings.json");
