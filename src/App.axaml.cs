@@ -1,5 +1,9 @@
 using Avalonia;
+using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Threading;
+using VelaShell.Controls;
+using VelaShell.Core.Models;
 using Avalonia.Markup.Xaml;
 using Microsoft.Extensions.DependencyInjection;
 using VelaShell.Core.Credentials;
@@ -22,8 +26,14 @@ public partial class App : Application
     public override void OnFrameworkInitializationCompleted()
     {
         Services = ConfigureServices();
+        AppearanceApplier.Attach(this, Services.GetRequiredService<ISettingsService>().Settings);
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
+        {
+            var splash = ShowSplash(Services.GetRequiredService<ISettingsService>().Settings);
             desktop.MainWindow = CreateMainWindow();
+            if (splash is not null)
+                desktop.MainWindow.Opened += (_, _) => DispatcherTimer.RunOnce(splash.Close, TimeSpan.FromSeconds(1.5));
+        }
         base.OnFrameworkInitializationCompleted();
     }
 
@@ -32,6 +42,29 @@ public partial class App : Application
 
     public MainWindow CreateMainWindow() =>
         MainWindow = new MainWindow { DataContext = Services!.GetRequiredService<MainWindowViewModel>() };
+
+    /// <summary>The start splash in the style the Appearance page chose; none for the style None.</summary>
+    private static Window? ShowSplash(AppSettings settings)
+    {
+        if (settings.SplashStyle == 5)
+            return null;
+        var splash = new Window
+        {
+            Width = 420,
+            Height = 200,
+            WindowDecorations = WindowDecorations.None,
+            WindowStartupLocation = WindowStartupLocation.CenterScreen,
+            ShowInTaskbar = false,
+            Content = new SplashPreview
+            {
+                SplashStyle = settings.SplashStyle,
+                ThemeId = settings.ThemeMode.ToString().ToLowerInvariant(),
+                AccentColor = settings.AccentColor
+            }
+        };
+        splash.Show();
+        return splash;
+    }
 
     private static ServiceProvider ConfigureServices()
     {

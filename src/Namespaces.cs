@@ -23,3 +23,8 @@ namespace VelaShell.Core.Sessions
 {
     internal static class SessionsNamespace;
 }
+
+namespace VelaShell.Helpers
+{
+    internal static class HelpersNamespace;
+}

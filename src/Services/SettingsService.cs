@@ -22,6 +22,7 @@ public sealed class JsonSettingsService : ISettingsService
         _path = path;
         Settings = settings;
         ((INotifyPropertyChanged)settings).PropertyChanged += (_, _) => Save();
+        settings.TerminalBehavior.PropertyChanged += (_, _) => Save();
     }
 
     public AppSettings Settings { get; }

@@ -1,7 +1,10 @@
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
+using Avalonia.Media;
+using Avalonia.Media.Imaging;
 using Avalonia.Platform.Storage;
+using VelaShell.Core.Models;
 using ReactiveUI.Primitives;
 using VelaShell.Core.Credentials;
 using VelaShell.Core.Data;
@@ -12,17 +15,25 @@ using Microsoft.Extensions.DependencyInjection;
 using VelaShell.Services;
 using VelaShell.Services.Ssh;
 using VelaShell.ViewModels;
-using VelaShell.ViewModels.Settings;
-using VelaShell.Views.Settings;
 
 namespace VelaShell.Views;
 
 public partial class MainWindow : Window
 {
+    private string? _backgroundPath;
+
     public MainWindow()
     {
         InitializeComponent();
+        var settings = Services.GetRequiredService<ISettingsService>().Settings;
+        WindowState = settings.StartWindowState == 1 || (settings.StartWindowState == 0 && settings.WasMaximized) ? WindowState.Maximized : WindowState.Normal;
+        ApplyAppearance(settings);
+        settings.PropertyChanged += OnSettingsChanged;
+        Closing += (_, _) => settings.WasMaximized = WindowState == WindowState.Maximized;
+        Closed += (_, _) => settings.PropertyChanged -= OnSettingsChanged;
     }
+
+    private void OnSettingsChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e) => ApplyAppearance((AppSettings)sender!);
 
     private MainWindowViewModel? ViewModel => DataContext as MainWindowViewModel;
 
@@ -31,20 +42,49 @@ public partial class MainWindow : Window
     private void TunnelHelp_Click(object? sender, RoutedEventArgs e) =>
         new TunnelHelpDialog().ShowDialog(this);
 
-    private void ProxySettings_Click(object? sender, RoutedEventArgs e) =>
-        new Window
+    private void Settings_Click(object? sender, RoutedEventArgs e) => OpenSettings("Settings_Options");
+
+    private void ProxySettings_Click(object? sender, RoutedEventArgs e) => OpenSettings("SetProxy_Title");
+
+    /// <summary>Opens the settings window at the page of <paramref name="pageKey"/>.</summary>
+    public SettingsWindow OpenSettings(string pageKey)
+    {
+        var window = new SettingsWindow(new SettingsViewModel(Services.GetRequiredService<ISettingsService>()), pageKey);
+        window.Show(this);
+        return window;
+    }
+
+    /// <summary>The settings that show on the main window: opacity, background image, sidebar side.</summary>
+    private void ApplyAppearance(AppSettings settings)
+    {
+        Opacity = Math.Clamp(settings.WindowOpacity, 10, 100) / 100.0;
+        if (_backgroundPath != settings.BackgroundImagePath)
+            BackgroundImage.Source = File.Exists(_backgroundPath = settings.BackgroundImagePath) ? LoadBitmap(_backgroundPath) : null;
+        BackgroundImage.Opacity = settings.BackgroundImageOpacity / 100.0;
+        foreach (var key in (string[])["VelaBgSidebar", "VelaBgDockDocument", "VelaBgPrimary"])
         {
-            Title = Strings.Get("SetProxy_Title"),
-            Width = 640,
-            Height = 720,
-            WindowStartupLocation = WindowStartupLocation.CenterOwner,
-            Background = Background,
-            Content = new ScrollViewer
-            {
-                Padding = new Avalonia.Thickness(24),
-                Content = new ProxySettingsPage { DataContext = new ProxySettingsViewModel(Services.GetRequiredService<ISettingsService>()) }
-            }
-        }.Show(this);
+            Resources.Remove(key);
+            if (BackgroundImage.Source is not null && this.FindResource(key) is ISolidColorBrush brush)
+                Resources[key] = new SolidColorBrush(brush.Color, settings.ContentBackgroundOpacity / 100.0);
+        }
+        var right = settings.SidebarPosition == 1;
+        BodyGrid.ColumnDefinitions = new ColumnDefinitions(right ? "*,240" : "240,*");
+        foreach (var child in BodyGrid.Children)
+            Grid.SetColumn(child, child == SidebarPane == right ? 1 : 0);
+    }
+
+    private static Bitmap? LoadBitmap(string path)
+    {
+        try
+        {
+            return new Bitmap(path);
+        }
+        catch (Exception ex) when (ex is IOException or ArgumentException or InvalidOperationException)
+        {
+            FireAndForget.Log(nameof(LoadBitmap), ex);
+            return null;
+        }
+    }
 
     private void SessionList_DoubleTapped(object? sender, TappedEventArgs e) => Connect_Click(sender, e);
 

@@ -21,20 +21,30 @@ public sealed class TerminalView : UserControl
             if (DataContext is not TerminalTabViewModel terminal)
                 return;
             var control = _control = new TerminalControl { Process = "" };
-            control.TemplateApplied += (_, _) => control.AttachConnection(new ShellConnection(terminal));
+            control.TemplateApplied += (_, _) =>
+            {
+                control.AttachConnection(new ShellConnection(terminal));
+                Apply();
+            };
             Content = control;
             Apply();
         };
         AttachedToVisualTree += (_, _) =>
         {
             if (Settings is { } settings)
+            {
                 settings.PropertyChanged += OnSettingsChanged;
+                settings.TerminalBehavior.PropertyChanged += OnSettingsChanged;
+            }
             Apply();
         };
         DetachedFromVisualTree += (_, _) =>
         {
             if (Settings is { } settings)
+            {
                 settings.PropertyChanged -= OnSettingsChanged;
+                settings.TerminalBehavior.PropertyChanged -= OnSettingsChanged;
+            }
         };
     }
 
@@ -48,16 +58,31 @@ public sealed class TerminalView : UserControl
             Apply(control, settings);
     }
 
-    /// <summary>The terminal settings the control can show: font, size, padding and colours.</summary>
+    /// <summary>The terminal settings the control can show: font, size, line height, padding, colours, palette and style.</summary>
     private static void Apply(TerminalControl control, AppSettings settings)
     {
         control.FontFamily = new FontFamily(settings.TerminalFont);
         control.FontSize = settings.TerminalFontSize;
-        control.Padding = new Avalonia.Thickness(settings.TerminalPadding);
+        control.Padding = new Avalonia.Thickness(settings.TerminalBehavior.Padding);
         if (Color.TryParse(settings.TerminalForeground, out var foreground))
             control.Foreground = new SolidColorBrush(foreground);
         if (Color.TryParse(settings.TerminalBackground, out var background))
-            control.Background = new SolidColorBrush(background);
+            control.Background = new SolidColorBrush(background, settings.TerminalMode == AppTerminalMode.Glass ? 0.8 : 1);
+        control.BorderThickness = new Avalonia.Thickness(settings.TerminalMode == AppTerminalMode.Cyber ? 1 : 0);
+        control.BorderBrush = control.FindResource("VelaAccent") as IBrush;
+        if (control.Options is { } options)
+            options.LineHeight = Math.Max(1, settings.TerminalBehavior.LineHeight / (settings.TerminalFontSize * 1.2));
+        string[] ansi = [.. settings.AnsiNormalColors, .. settings.AnsiBrightColors];
+        if (control.Options?.Theme is { } theme && ansi.Length == 16)
+            (theme.Black, theme.Red, theme.Green, theme.Yellow, theme.Blue, theme.Magenta, theme.Cyan, theme.White,
+             theme.BrightBlack, theme.BrightRed, theme.BrightGreen, theme.BrightYellow, theme.BrightBlue, theme.BrightMagenta,
+             theme.BrightCyan, theme.BrightWhite) = (ansi[0], ansi[1], ansi[2], ansi[3], ansi[4], ansi[5], ansi[6], ansi[7],
+                ansi[8], ansi[9], ansi[10], ansi[11], ansi[12], ansi[13], ansi[14], ansi[15]);
+        foreach (var gutter in (Avalonia.AvaloniaProperty[])[TerminalControl.GutterPromptBrushProperty, TerminalControl.GutterSuccessBrushProperty, TerminalControl.GutterFailureBrushProperty])
+            if (settings.TerminalBehavior.GutterBlank)
+                control.SetValue(gutter, Brushes.Transparent);
+            else
+                control.ClearValue(gutter);
         if (Color.TryParse(settings.TerminalCursorColor, out var cursor))
             control.CursorColor = cursor;
         if (Color.TryParse(settings.TerminalSelectionColor, out var selection))

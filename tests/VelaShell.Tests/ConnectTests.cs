@@ -21,8 +21,8 @@ public class ConnectTests
         Loopback.ReadUntil(window, terminal, "hello");
         Loopback.ReadUntil(window, terminal, "etc");
 
-        var settings = Loopback.Service<VelaShell.Services.ISettingsService>().Settings;
-        (settings.TerminalFontSize, settings.TerminalBackground, settings.TerminalPadding) = (15, "#102030", 4);
+        var options = new VelaShell.ViewModels.SettingsViewModel(Loopback.Service<VelaShell.Services.ISettingsService>());
+        (options.TerminalFontSize, options.Settings.TerminalBackground, options.TerminalBehavior.Padding) = (15, "#102030", 4);
         var control = window.GetVisualDescendants().OfType<Iciclecreek.Terminal.TerminalControl>().Single();
         Assert.Equal(15, control.FontSize);
         Assert.Equal(Avalonia.Media.Color.Parse("#102030"), ((Avalonia.Media.ISolidColorBrush)control.Background!).Color);

@@ -1,6 +1,49 @@
+using System.Globalization;
+using Avalonia.Data;
+using Avalonia.Data.Converters;
 using ReactiveUI;
 
 namespace VelaShell.Core.Models;
+
+public enum AppThemeMode
+{
+    Purple,
+    White
+}
+
+public enum AppSurfaceMode
+{
+    Flat,
+    Glass
+}
+
+public enum AppTabBarMode
+{
+    Card,
+    Classic
+}
+
+public enum AppTerminalMode
+{
+    Flat,
+    Glass,
+    Cyber
+}
+
+public enum DoubleClickAction
+{
+    System,
+    BuiltIn,
+    Editor
+}
+
+public enum FileExistsAction
+{
+    Ask,
+    Overwrite,
+    Skip,
+    Rename
+}
 
 public enum ProxyKind
 {
@@ -25,7 +68,6 @@ public sealed class AppSettings : ReactiveObject
     private bool _disableDnsHost = true;
     private string _terminalFont = "Cascadia Mono, DejaVu Sans Mono, Liberation Mono, monospace";
     private double _terminalFontSize = 13;
-    private double _terminalPadding = 6;
     private string _terminalForeground = "#E6E8EC";
     private string _terminalBackground = "#1B1D23";
     private string _terminalCursorColor = "#E6E8EC";
@@ -49,9 +91,94 @@ public sealed class AppSettings : ReactiveObject
 
     public string TerminalFont { get => _terminalFont; set => this.RaiseAndSetIfChanged(ref _terminalFont, value); }
     public double TerminalFontSize { get => _terminalFontSize; set => this.RaiseAndSetIfChanged(ref _terminalFontSize, value); }
-    public double TerminalPadding { get => _terminalPadding; set => this.RaiseAndSetIfChanged(ref _terminalPadding, value); }
     public string TerminalForeground { get => _terminalForeground; set => this.RaiseAndSetIfChanged(ref _terminalForeground, value); }
     public string TerminalBackground { get => _terminalBackground; set => this.RaiseAndSetIfChanged(ref _terminalBackground, value); }
     public string TerminalCursorColor { get => _terminalCursorColor; set => this.RaiseAndSetIfChanged(ref _terminalCursorColor, value); }
     public string TerminalSelectionColor { get => _terminalSelectionColor; set => this.RaiseAndSetIfChanged(ref _terminalSelectionColor, value); }
+
+    public AppThemeMode ThemeMode { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public AppSurfaceMode SurfaceMode { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public AppTabBarMode TabBarMode { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public AppTerminalMode TerminalMode { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool ShowQuickCommandsPanel { get; set => this.RaiseAndSetIfChanged(ref field, value); } = true;
+
+    /// <summary>"" follows the theme's accent.</summary>
+    public string AccentColor { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "";
+    public string BackgroundImagePath { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "";
+    public int BackgroundImageOpacity { get; set => this.RaiseAndSetIfChanged(ref field, value); } = 30;
+    public int ContentBackgroundOpacity { get; set => this.RaiseAndSetIfChanged(ref field, value); } = 85;
+
+    /// <summary>Read once at start: the renderer is chosen before the first window.</summary>
+    public bool HardwareAcceleration { get; set => this.RaiseAndSetIfChanged(ref field, value); } = true;
+    public string UiFontFamily { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "";
+    public double UiFontSize { get; set => this.RaiseAndSetIfChanged(ref field, value); } = 12;
+    public int WindowOpacity { get; set => this.RaiseAndSetIfChanged(ref field, value); } = 100;
+
+    /// <summary>0 left, 1 right.</summary>
+    public int SidebarPosition { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+
+    /// <summary>At start: 0 as the window was left, 1 maximized, 2 the default size.</summary>
+    public int StartWindowState { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool WasMaximized { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+
+    /// <summary>0 Classic, 1 Terminal, 2 Constellation, 3 Prompt, 4 Mascot, 5 None.</summary>
+    public int SplashStyle { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public string TerminalColorScheme { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "";
+    public List<string> AnsiNormalColors { get; set => this.RaiseAndSetIfChanged(ref field, value); } =
+        ["#1B1D23", "#EF5350", "#4CAF50", "#F5B041", "#4FA3F7", "#8B7CF6", "#26C6DA", "#E6E8EC"];
+    public List<string> AnsiBrightColors { get; set => this.RaiseAndSetIfChanged(ref field, value); } =
+        ["#6B717B", "#FF7A75", "#7BD88F", "#FFD580", "#82C4FF", "#B3A8FF", "#7EE6F2", "#FFFFFF"];
+
+    public TerminalBehaviorSettings TerminalBehavior { get; set; } = new();
+
+    public string DefaultDownloadDir { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "";
+    public string RemoteEditorPath { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "";
+    public DoubleClickAction DoubleClickAction { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool AutoUploadOnEdit { get; set => this.RaiseAndSetIfChanged(ref field, value); } = true;
+    public int MaxConcurrentTransfers { get; set => this.RaiseAndSetIfChanged(ref field, value); } = 3;
+    public bool PreserveTimestamps { get; set => this.RaiseAndSetIfChanged(ref field, value); } = true;
+    public bool FsyncAfterUpload { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool NotifyOnTransferComplete { get; set => this.RaiseAndSetIfChanged(ref field, value); } = true;
+    public FileExistsAction FileExistsAction { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool ShowHiddenFiles { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool FastRecursiveDelete { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool ResumeTransfers { get; set => this.RaiseAndSetIfChanged(ref field, value); } = true;
+    public bool AutoCleanTempFiles { get; set => this.RaiseAndSetIfChanged(ref field, value); } = true;
+    public bool BandwidthLimitEnabled { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public double UploadLimitMBps { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public double DownloadLimitMBps { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool TransferLoggingEnabled { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public int LogRetentionDays { get; set => this.RaiseAndSetIfChanged(ref field, value); } = 30;
+    public string TransferLogDirectory { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "";
+}
+
+/// <summary>How the terminal lays out and marks its lines (the Options page).</summary>
+public sealed class TerminalBehaviorSettings : ReactiveObject
+{
+    public double LineHeight { get; set => this.RaiseAndSetIfChanged(ref field, value); } = 16.6;
+    public double Padding { get; set => this.RaiseAndSetIfChanged(ref field, value); } = 6;
+    public bool AutoOpenFileBrowser { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool ShowLineNumber { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool ShowLineTimestamp { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool ShowLineTimestampMillis { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool ShowFoldGuideLine { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool ShowFoldMarker { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool GutterBlank { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+}
+
+/// <summary>RadioButton.IsChecked for one value of an enum setting: checked sets it, unchecked leaves it.</summary>
+public static class AppEnumRadioConverters
+{
+    public static readonly IValueConverter ThemeMode = new EnumRadioConverter();
+    public static readonly IValueConverter SurfaceMode = ThemeMode;
+    public static readonly IValueConverter TabBarMode = ThemeMode;
+    public static readonly IValueConverter TerminalMode = ThemeMode;
+
+    private sealed class EnumRadioConverter : IValueConverter
+    {
+        public object Convert(object? value, Type targetType, object? parameter, CultureInfo culture) => Equals(value, parameter);
+
+        public object? ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture) =>
+            value is true ? parameter : BindingOperations.DoNothing;
+    }
 }

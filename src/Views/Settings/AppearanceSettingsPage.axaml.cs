@@ -37,7 +37,7 @@ namespace VelaShell.Views.Settings
             {
                 Title = "Select background image",
                 AllowMultiple = false,
-                FileTypeFilter = new[] { FilePickerFileType.All, images },
+                FileTypeFilter = new[] { FilePickerFileTypes.All, images },
             });
 
             // The picker yields an empty list or null when the dialog is cancelled; either case
