@@ -74,6 +74,7 @@ public partial class App : Application
         services.AddSingleton<ISharedCredentialStore>(_ => new JsonSharedCredentialStore(AppPaths.FileIn("credentials.json")));
         services.AddSingleton<IKnownHostStore>(_ => new JsonKnownHostStore(AppPaths.FileIn("known_hosts.json")));
         services.AddSingleton<IHostKeyPrompt, DialogHostKeyPrompt>();
+        services.AddSingleton<ILoginPrompt, DialogLoginPrompt>();
         services.AddSingleton<HostKeyVerifier>();
         services.AddSingleton<SshConnector>();
         services.AddSingleton<DockWorkspace>();

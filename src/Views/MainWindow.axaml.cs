@@ -114,6 +114,29 @@ public partial class MainWindow : Window
         dialog.ShowDialog(this);
     }
 
+    private void NewSession_Click(object? sender, RoutedEventArgs e) => FireAndForget.Run(() => EditSessionAsync(null), nameof(NewSession_Click));
+
+    private void Edit_Click(object? sender, RoutedEventArgs e)
+    {
+        if (ViewModel?.Sidebar.Selected.FirstOrDefault() is { } profile)
+            FireAndForget.Run(() => EditSessionAsync(profile), nameof(Edit_Click));
+    }
+
+    /// <summary>The new or edit session dialog; it stays open until the session is valid or the user cancels.</summary>
+    public async Task<SessionProfile?> EditSessionAsync(SessionProfile? profile)
+    {
+        var vm = new ProfileDialogViewModel(profile, Services.GetRequiredService<ISessionRepository>(), Services.GetRequiredService<ISharedCredentialStore>());
+        var view = new ProfileDialogView { DataContext = vm };
+        while (await MessageDialog.ShowCustomAsync(this, Strings.Get(profile is null ? "Sidebar_NewSession" : "Sidebar_Edit"), view,
+                   Strings.Get("Save"), Strings.Get("Cancel"), customIsPrimary: true))
+        {
+            ((Decorator)view.Parent!).Child = null;
+            if (vm.Save() is { } saved)
+                return saved;
+        }
+        return null;
+    }
+
     private void Export_Click(object? sender, RoutedEventArgs e)
     {
         if (ViewModel?.Sidebar.Selected is not { Count: > 0 } sessions)

@@ -42,8 +42,11 @@ public class ConnectTests
         var sessions = Loopback.Service<VelaShell.Core.Data.ISessionRepository>();
         sessions.Save([profile]);
         var connecting = window.ViewModel().Connect(profile);
+        var (prompt, login) = Loopback.Dialog<VelaShell.ViewModels.LoginPromptViewModel>(window);
+        Assert.NotEmpty(login.Error!);
+        Loopback.Press(prompt, primary: false);
         Loopback.WaitUntil(() => connecting.HasError);
-        Assert.NotEmpty(connecting.StatusDetail);
+        Assert.Equal(VelaShell.Core.Resources.Strings.Get("Login_Cancelled"), connecting.StatusDetail);
         Assert.True(connecting.HasConnectionError);
 
         var edited = profile.Clone();

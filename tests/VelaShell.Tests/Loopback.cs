@@ -128,5 +128,22 @@ public static class Loopback
         return window.GetVisualDescendants().OfType<VelaShell.Docking.Controls.DockTabItemBase>().Single(t => t.DataContext == document);
     }
 
+    /// <summary>Waits for the dialog over the main window whose content has a view model of type T.</summary>
+    public static (Avalonia.Controls.Window Dialog, T Model) Dialog<T>(MainWindow window)
+    {
+        Avalonia.Controls.Window? Find() => window.OwnedWindows.FirstOrDefault(w => w.GetVisualDescendants().Any(c => c.DataContext is T));
+        WaitUntil(() => Find() is not null);
+        var dialog = Find()!;
+        return (dialog, (T)dialog.GetVisualDescendants().First(c => c.DataContext is T).DataContext!);
+    }
+
+    /// <summary>Presses the dialog's primary button (true) or its cancel button (false).</summary>
+    public static void Press(Avalonia.Controls.Window dialog, bool primary)
+    {
+        dialog.GetVisualDescendants().OfType<Avalonia.Controls.Button>().Single(b => primary ? b.IsDefault : b.IsCancel)
+            .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Avalonia.Controls.Button.ClickEvent));
+        Dispatcher.UIThread.RunJobs();
+    }
+
     public static void Type(TerminalTabViewModel terminal, string text) => terminal.SendInput(Encoding.UTF8.GetBytes(text));
 }

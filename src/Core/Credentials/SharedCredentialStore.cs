@@ -7,6 +7,9 @@ public interface ISharedCredentialStore
     IReadOnlyList<SharedCredential> GetAll();
 
     SharedCredential? Find(Guid id);
+
+    /// <summary>Adds the credential when its id is new, else replaces the one with its id.</summary>
+    void Save(SharedCredential credential);
 }
 
 /// <summary>The shared credentials, in credentials.json of the config folder.</summary>
@@ -15,4 +18,7 @@ public sealed class JsonSharedCredentialStore(string path) : JsonListStore<Share
     public IReadOnlyList<SharedCredential> GetAll() => Load();
 
     public SharedCredential? Find(Guid id) => Load().FirstOrDefault(c => c.Id == id);
+
+    public void Save(SharedCredential credential) =>
+        Store([.. Load().Where(c => c.Id != credential.Id), credential]);
 }

@@ -1,11 +1,20 @@
 using System.Net;
 using Renci.SshNet;
+using Renci.SshNet.Common;
 using VelaShell.Core.Credentials;
 using VelaShell.Core.Data;
 using VelaShell.Core.Models;
 using VelaShell.Core.Resources;
+using VelaShell.ViewModels;
+using AuthenticationResult = VelaShell.ViewModels.AuthenticationResult;
 
 namespace VelaShell.Services.Ssh;
+
+/// <summary>Asks for a login that a session lacks or that the server refused; null when the user cancels.</summary>
+public interface ILoginPrompt
+{
+    Task<AuthenticationResult?> AskAsync(SessionProfile profile, string username, string? error);
+}
 
 /// <summary>
 /// Opens SSH connections for saved sessions: the credential (own, shared, key file, default key or agent),
@@ -15,7 +24,8 @@ public sealed class SshConnector(
     ISettingsService settings,
     ISessionRepository sessions,
     ISharedCredentialStore credentials,
-    HostKeyVerifier verifier)
+    HostKeyVerifier verifier,
+    ILoginPrompt loginPrompt)
 {
     public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
 
@@ -38,24 +48,79 @@ public sealed class SshConnector(
                 (host, port, useProxy) = (IPAddress.Loopback.ToString(), (int)tunnel.BoundPort, false);
             }
             progress?.Report(Strings.Format("Connect_Connecting", profile.Host, profile.Port));
-            var client = new SshClient(await CreateConnectionInfoAsync(profile, host, port, useProxy, cancellationToken));
-            client.HostKeyReceived += (_, e) =>
-                e.CanTrust = verifier.VerifyAsync(new HostKeyInfo(profile.Host, profile.Port, e.HostKeyName, e.HostKey)).GetAwaiter().GetResult();
-            try
+            var (login, answer) = HasSecret(profile) ? (profile, null) : await AskLoginAsync(profile, null);
+            while (true)
             {
-                await client.ConnectAsync(cancellationToken);
+                var client = new SshClient(await CreateConnectionInfoAsync(login, host, port, useProxy, cancellationToken));
+                client.HostKeyReceived += (_, e) =>
+                    e.CanTrust = verifier.VerifyAsync(new HostKeyInfo(profile.Host, profile.Port, e.HostKeyName, e.HostKey)).GetAwaiter().GetResult();
+                try
+                {
+                    await client.ConnectAsync(cancellationToken);
+                }
+                catch (SshAuthenticationException ex)
+                {
+                    client.Dispose();
+                    (login, answer) = await AskLoginAsync(profile, ex.Message);
+                    continue;
+                }
+                catch
+                {
+                    client.Dispose();
+                    throw;
+                }
+                if (answer is not null)
+                    Remember(profile, login, answer);
+                return new SshSession(profile, client, jump);
             }
-            catch
-            {
-                client.Dispose();
-                throw;
-            }
-            return new SshSession(profile, client, jump);
         }
         catch
         {
             jump?.Dispose();
             throw;
+        }
+    }
+
+    /// <summary>Whether the session's login has the secret its method needs: a password, or a key file or the default key.</summary>
+    private bool HasSecret(SessionProfile profile)
+    {
+        var shared = profile.Credential is { } reference ? credentials.Find(reference.SharedId) : null;
+        if (profile.Credential is not null && shared is null)
+            return true;
+        return profile.AuthMethod switch
+        {
+            AuthMethod.Password => !string.IsNullOrEmpty(shared?.Password ?? profile.Password),
+            AuthMethod.PrivateKey => !string.IsNullOrWhiteSpace((shared is null ? profile.PrivateKeyPath : shared.PrivateKeyPath) ?? settings.Settings.DefaultAuthKey),
+            _ => true
+        };
+    }
+
+    /// <summary>Asks for the login; the session as typed in stands for this connect. Cancel fails the connect.</summary>
+    private async Task<(SessionProfile Login, AuthenticationResult Answer)> AskLoginAsync(SessionProfile profile, string? error)
+    {
+        var username = profile.Credential is { } reference ? credentials.Find(reference.SharedId)?.Username ?? profile.Username : profile.Username;
+        var answer = await loginPrompt.AskAsync(profile, username, error) ?? throw new InvalidOperationException(Strings.Get("Login_Cancelled"));
+        var login = profile.Clone();
+        (login.Username, login.AuthMethod, login.Password, login.PrivateKeyPath, login.PrivateKeyPassphrase, login.Credential) =
+            (answer.Username, answer.AuthMethod, answer.Password is null ? null : new NetworkCredential("", answer.Password).Password,
+                answer.PrivateKeyPath, answer.PrivateKeyPassphrase, null);
+        return (login, answer);
+    }
+
+    /// <summary>After a login typed into the prompt: into the shared credential, or into the saved session, as the prompt chose.</summary>
+    private void Remember(SessionProfile profile, SessionProfile login, AuthenticationResult answer)
+    {
+        if (answer.UpdateSharedCredential && profile.Credential is { } reference && credentials.Find(reference.SharedId) is { } shared)
+        {
+            (shared.Username, shared.Password, shared.PrivateKeyPath, shared.PrivateKeyPassphrase) =
+                (login.Username, login.Password, login.PrivateKeyPath, login.PrivateKeyPassphrase);
+            credentials.Save(shared);
+        }
+        else if (answer.RememberPassword && sessions.Find(profile.Id) is { } saved)
+        {
+            (saved.Username, saved.AuthMethod, saved.Password, saved.PrivateKeyPath, saved.PrivateKeyPassphrase, saved.Credential) =
+                (login.Username, login.AuthMethod, login.Password, login.PrivateKeyPath, login.PrivateKeyPassphrase, null);
+            sessions.Save([saved]);
         }
     }
 
