@@ -1,7 +1,10 @@
 using ReactiveUI;
 using ReactiveUI.Primitives;
+using VelaShell.Core.Credentials;
+using VelaShell.Core.Data;
 using VelaShell.Core.Models;
 using VelaShell.Core.Resources;
+using VelaShell.Core.Services;
 using VelaShell.Services;
 using VelaShell.ViewModels.Settings;
 
@@ -28,9 +31,11 @@ public sealed class SettingsViewModel : ReactiveObject
         [nameof(AppSettings.FileExistsAction)] = [nameof(FileExistsActionIndex)]
     };
 
-    public SettingsViewModel(ISettingsService settings)
+    public SettingsViewModel(ISettingsService settings, SshKeyService keys, ISharedCredentialStore credentials, ISessionRepository sessions)
     {
         Settings = settings.Settings;
+        SharedCredentials = new SharedCredentialsViewModel(credentials, sessions);
+        KeyManagement = new KeyManagementViewModel(keys);
         Options = new SettingsOptionsViewModel(Settings);
         Proxy = new ProxySettingsViewModel(settings);
         SetAccentColorCommand = ReactiveCommand.Create<string>(color => { Settings.AccentColor = color; });
@@ -51,6 +56,8 @@ public sealed class SettingsViewModel : ReactiveObject
 
     public SettingsOptionsViewModel Options { get; }
     public ProxySettingsViewModel Proxy { get; }
+    public KeyManagementViewModel KeyManagement { get; }
+    public SharedCredentialsViewModel SharedCredentials { get; }
     public TerminalBehaviorSettings TerminalBehavior => Settings.TerminalBehavior;
 
     public IReadOnlyList<string> AvailableTerminalTypes =>

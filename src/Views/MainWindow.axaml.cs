@@ -49,7 +49,7 @@ public partial class MainWindow : Window
     /// <summary>Opens the settings window at the page of <paramref name="pageKey"/>.</summary>
     public SettingsWindow OpenSettings(string pageKey)
     {
-        var window = new SettingsWindow(new SettingsViewModel(Services.GetRequiredService<ISettingsService>()), pageKey);
+        var window = new SettingsWindow(Services.GetRequiredService<SettingsViewModel>(), pageKey);
         window.Show(this);
         return window;
     }

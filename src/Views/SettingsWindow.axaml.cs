@@ -23,7 +23,9 @@ public partial class SettingsWindow : Window
         new("SetAppear_Title", _ => new AppearanceSettingsPage()),
         new("Settings_Terminal", _ => new TerminalSettingsPage()),
         new("SetTransfer_Title", _ => new TransferSettingsPage()),
-        new("SetProxy_Title", vm => new ProxySettingsPage { DataContext = vm.Proxy })
+        new("SetProxy_Title", vm => new ProxySettingsPage { DataContext = vm.Proxy }),
+        new("SetKeys_Title", _ => new KeyManagementPage()),
+        new("SetCred_Title", _ => new SharedCredentialsPage())
     ];
 
     private readonly Dictionary<SettingsPageEntry, Control> _created = [];

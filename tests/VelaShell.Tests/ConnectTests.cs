@@ -21,7 +21,7 @@ public class ConnectTests
         Loopback.ReadUntil(window, terminal, "hello");
         Loopback.ReadUntil(window, terminal, "etc");
 
-        var options = new VelaShell.ViewModels.SettingsViewModel(Loopback.Service<VelaShell.Services.ISettingsService>());
+        var options = Loopback.Service<VelaShell.ViewModels.SettingsViewModel>();
         (options.TerminalFontSize, options.Settings.TerminalBackground, options.TerminalBehavior.Padding) = (15, "#102030", 4);
         var control = window.GetVisualDescendants().OfType<Iciclecreek.Terminal.TerminalControl>().Single();
         Assert.Equal(15, control.FontSize);

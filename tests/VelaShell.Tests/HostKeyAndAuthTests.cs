@@ -76,11 +76,11 @@ public class HostKeyAndAuthTests
         using (Login(Loopback.Profile(AuthMethod.PrivateKey, password: null))) { }
 
         var shared = Guid.NewGuid();
-        File.WriteAllText(AppPaths.FileIn("credentials.json"),
-            $$"""[{"Id":"{{shared}}","Name":"team","Username":"{{Loopback.User}}","Password":"{{Loopback.Password}}"}]""");
+        Loopback.Service<Core.Credentials.ISharedCredentialStore>().Save(new() { Id = shared, Name = "team", Username = Loopback.User, Password = Loopback.Password });
         var byCredential = Loopback.Profile(password: null);
         (byCredential.Username, byCredential.Credential) = ("someone-else", Core.Credentials.CredentialReference.ForShared(shared));
         using (Login(byCredential)) { }
+        Loopback.Service<Core.Credentials.ISharedCredentialStore>().Delete(shared);
 
         Environment.SetEnvironmentVariable("SSH_AUTH_SOCK", Path.Combine(Loopback.Dir, "agent.sock"));
         using (Login(Loopback.Profile(AuthMethod.Agent, password: null))) { }

@@ -137,6 +137,28 @@ public static class Loopback
         return (dialog, (T)dialog.GetVisualDescendants().First(c => c.DataContext is T).DataContext!);
     }
 
+    /// <summary>Waits for the dialog over <paramref name="owner"/> that shows a text containing <paramref name="text"/>.</summary>
+    public static Avalonia.Controls.Window Message(Avalonia.Controls.Window owner, string text)
+    {
+        Avalonia.Controls.Window? Find() => owner.OwnedWindows.FirstOrDefault(w =>
+            w.GetVisualDescendants().OfType<Avalonia.Controls.TextBlock>().Any(t => t.Text?.Contains(text) == true));
+        WaitUntil(() => Find() is not null);
+        return Find()!;
+    }
+
+    /// <summary>Clicks the button inside <paramref name="scope"/> whose tooltip or text is the text of <paramref name="key"/> (and whose DataContext is <paramref name="item"/>, if given).</summary>
+    public static void Click(Avalonia.Visual scope, string key, object? item = null)
+    {
+        var text = Core.Resources.Strings.Get(key);
+        Dispatcher.UIThread.RunJobs();
+        (scope as Avalonia.Layout.Layoutable)?.UpdateLayout();
+        scope.GetVisualDescendants().OfType<Avalonia.Controls.Button>()
+            .First(b => (item is null || Equals(b.DataContext, item)) && (Equals(Avalonia.Controls.ToolTip.GetTip(b), text)
+                || b.GetVisualDescendants().OfType<Avalonia.Controls.TextBlock>().Any(t => t.Text == text)))
+            .RaiseEvent(new Avalonia.Interactivity.RoutedEventArgs(Avalonia.Controls.Button.ClickEvent));
+        Dispatcher.UIThread.RunJobs();
+    }
+
     /// <summary>Presses the dialog's primary button (true) or its cancel button (false).</summary>
     public static void Press(Avalonia.Controls.Window dialog, bool primary)
     {

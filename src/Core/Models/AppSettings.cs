@@ -77,8 +77,11 @@ public sealed class AppSettings : ReactiveObject
     public bool ConfirmFirstHostKey { get => _confirmFirstHostKey; set => this.RaiseAndSetIfChanged(ref _confirmFirstHostKey, value); }
     public bool BlockOnHostKeyChange { get => _blockOnHostKeyChange; set => this.RaiseAndSetIfChanged(ref _blockOnHostKeyChange, value); }
 
-    /// <summary>The private key file used by sessions that authenticate by key and name none.</summary>
+    /// <summary>The key (a name of the key folder, or a file) used by sessions that authenticate by key and name none.</summary>
     public string? DefaultAuthKey { get => _defaultAuthKey; set => this.RaiseAndSetIfChanged(ref _defaultAuthKey, value); }
+
+    /// <summary>A key file that logs in is handed to the running ssh-agent.</summary>
+    public bool AddKeysToAgent { get; set => this.RaiseAndSetIfChanged(ref field, value); }
 
     public ProxyKind ProxyType { get => _proxyType; set => this.RaiseAndSetIfChanged(ref _proxyType, value); }
     public string ProxyUrl { get => _proxyUrl; set => this.RaiseAndSetIfChanged(ref _proxyUrl, value); }

@@ -5,6 +5,7 @@ using VelaShell.Core.Credentials;
 using VelaShell.Core.Data;
 using VelaShell.Core.Models;
 using VelaShell.Core.Resources;
+using VelaShell.Core.Services;
 using VelaShell.ViewModels;
 using AuthenticationResult = VelaShell.ViewModels.AuthenticationResult;
 
@@ -16,6 +17,12 @@ public interface ILoginPrompt
     Task<AuthenticationResult?> AskAsync(SessionProfile profile, string username, string? error);
 }
 
+/// <summary>Asks whether to log in with a shared credential; false cancels the connect.</summary>
+public interface ISharedCredentialPrompt
+{
+    Task<bool> ConfirmAsync(SharedCredentialPromptContext context);
+}
+
 /// <summary>
 /// Opens SSH connections for saved sessions: the credential (own, shared, key file, default key or agent),
 /// the proxy of the settings, the jump host, and the host key check.
@@ -25,7 +32,9 @@ public sealed class SshConnector(
     ISessionRepository sessions,
     ISharedCredentialStore credentials,
     HostKeyVerifier verifier,
-    ILoginPrompt loginPrompt)
+    ILoginPrompt loginPrompt,
+    ISharedCredentialPrompt sharedCredentialPrompt,
+    SshKeyService keys)
 {
     public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
 
@@ -48,6 +57,7 @@ public sealed class SshConnector(
                 (host, port, useProxy) = (IPAddress.Loopback.ToString(), (int)tunnel.BoundPort, false);
             }
             progress?.Report(Strings.Format("Connect_Connecting", profile.Host, profile.Port));
+            await ConfirmSharedCredentialAsync(profile);
             var (login, answer) = HasSecret(profile) ? (profile, null) : await AskLoginAsync(profile, null);
             while (true)
             {
@@ -61,6 +71,7 @@ public sealed class SshConnector(
                 catch (SshAuthenticationException ex)
                 {
                     client.Dispose();
+                    MarkSharedCredential(login, profile.Id, failed: true);
                     (login, answer) = await AskLoginAsync(profile, ex.Message);
                     continue;
                 }
@@ -71,6 +82,8 @@ public sealed class SshConnector(
                 }
                 if (answer is not null)
                     Remember(profile, login, answer);
+                MarkSharedCredential(answer?.UpdateSharedCredential == true ? profile : login, profile.Id, failed: false);
+                AddToAgent(login);
                 return new SshSession(profile, client, jump);
             }
         }
@@ -79,6 +92,31 @@ public sealed class SshConnector(
             jump?.Dispose();
             throw;
         }
+    }
+
+    /// <summary>Before a shared credential that failed or changed, or that another session used last, the user says whether to go on.</summary>
+    private async Task ConfirmSharedCredentialAsync(SessionProfile profile)
+    {
+        if (profile.Credential is not { } reference || credentials.Find(reference.SharedId) is not { } shared)
+            return;
+        SharedCredentialPromptReason? reason = shared.NeedsConfirmation ? SharedCredentialPromptReason.RecentFailure
+            : shared.LastUsedBy is { } last && last != profile.Id ? SharedCredentialPromptReason.CrossConsumer
+            : null;
+        var usage = sessions.GetAll().Count(s => s.Credential?.SharedId == shared.Id);
+        if (reason is { } why && !await sharedCredentialPrompt.ConfirmAsync(new SharedCredentialPromptContext(shared.Name, usage, why)))
+            throw new InvalidOperationException(Strings.Get("Login_Cancelled"));
+    }
+
+    /// <summary>Records how a login with a shared credential went: the session it served, or that it failed.</summary>
+    private void MarkSharedCredential(SessionProfile login, Guid sessionId, bool failed)
+    {
+        if (login.Credential is not { } reference || credentials.Find(reference.SharedId) is not { } shared)
+            return;
+        if (failed)
+            shared.NeedsConfirmation = true;
+        else
+            (shared.LastUsedBy, shared.NeedsConfirmation) = (sessionId, false);
+        credentials.Save(shared);
     }
 
     /// <summary>Whether the session's login has the secret its method needs: a password, or a key file or the default key.</summary>
@@ -90,7 +128,7 @@ public sealed class SshConnector(
         return profile.AuthMethod switch
         {
             AuthMethod.Password => !string.IsNullOrEmpty(shared?.Password ?? profile.Password),
-            AuthMethod.PrivateKey => !string.IsNullOrWhiteSpace((shared is null ? profile.PrivateKeyPath : shared.PrivateKeyPath) ?? settings.Settings.DefaultAuthKey),
+            AuthMethod.PrivateKey => !string.IsNullOrWhiteSpace(KeyFile(shared is null ? profile.PrivateKeyPath : shared.PrivateKeyPath)),
             _ => true
         };
     }
@@ -136,7 +174,7 @@ public sealed class SshConnector(
         }
         AuthenticationMethod[] methods = profile.AuthMethod switch
         {
-            AuthMethod.PrivateKey => [new PrivateKeyAuthenticationMethod(username, LoadKey(keyPath ?? settings.Settings.DefaultAuthKey, passphrase))],
+            AuthMethod.PrivateKey => [new PrivateKeyAuthenticationMethod(username, LoadKey(KeyFile(keyPath), passphrase))],
             AuthMethod.Agent => [new PrivateKeyAuthenticationMethod(username, SshAgent.FromEnvironment().GetKeys().ToArray())],
             _ => [new PasswordAuthenticationMethod(username, password ?? ""), KeyboardInteractive(username, password ?? "")]
         };
@@ -174,6 +212,28 @@ public sealed class SshConnector(
                 return (type, uri.Host, uri.Port, user, password);
             default:
                 return null;
+        }
+    }
+
+    /// <summary>The session's key file, else the default key of the key folder.</summary>
+    private string? KeyFile(string? keyPath) =>
+        keyPath ?? (string.IsNullOrWhiteSpace(settings.Settings.DefaultAuthKey) ? null : keys.PathOf(settings.Settings.DefaultAuthKey));
+
+    /// <summary>With "add keys to agent" on, the key file that logged in goes to the running agent.</summary>
+    private void AddToAgent(SessionProfile login)
+    {
+        if (!settings.Settings.AddKeysToAgent || login.AuthMethod != AuthMethod.PrivateKey || KeyFile(login.PrivateKeyPath) is not { } path
+            || !string.IsNullOrEmpty(login.PrivateKeyPassphrase) || Environment.GetEnvironmentVariable("SSH_AUTH_SOCK") is not { Length: > 0 })
+            return;
+        try
+        {
+            using var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ssh-add", ["-q", path])
+                { RedirectStandardError = true, RedirectStandardInput = true });
+            process?.WaitForExit(5000);
+        }
+        catch (System.ComponentModel.Win32Exception ex)
+        {
+            FireAndForget.Log(nameof(AddToAgent), ex);
         }
     }
 
