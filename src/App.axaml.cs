@@ -6,6 +6,7 @@ using VelaShell.Controls;
 using VelaShell.Core.Models;
 using Avalonia.Markup.Xaml;
 using Microsoft.Extensions.DependencyInjection;
+using VelaShell.Core.Commands;
 using VelaShell.Core.Credentials;
 using VelaShell.Core.Services;
 using VelaShell.Core.Data;
@@ -75,6 +76,8 @@ public partial class App : Application
         services.AddSingleton<ISharedCredentialStore>(_ => new JsonSharedCredentialStore(AppPaths.FileIn("credentials.json"), AppPaths.FileIn("credential-secrets.json")));
         services.AddSingleton<IKnownHostStore>(_ => new JsonKnownHostStore(AppPaths.FileIn("known_hosts.json")));
         services.AddSingleton(_ => new SshKeyService(AppPaths.FileIn("keys")));
+        services.AddSingleton(_ => new QuickCommandStore(AppPaths.FileIn("quick-commands.json")));
+        services.AddSingleton<QuickCommandRunnerViewModel>();
         services.AddSingleton<SettingsViewModel>();
         services.AddSingleton<IHostKeyPrompt, DialogHostKeyPrompt>();
         services.AddSingleton<ILoginPrompt, DialogLoginPrompt>();

@@ -9,9 +9,9 @@ namespace VelaShell.Plugin.Sdk.ShellInternal.Docking
     internal static class ShellInternalDockingNamespace;
 }
 
-namespace VelaShell.Core.Commands
+namespace VelaShell.Presentation.Services
 {
-    internal static class CommandsNamespace;
+    internal static class PresentationServicesNamespace;
 }
 
 namespace VelaShell.Core.Profiles

@@ -6,6 +6,7 @@ using VelaShell.Core.Models;
 using VelaShell.Core.Resources;
 using VelaShell.Docking;
 using VelaShell.Presentation.ViewModels;
+using VelaShell.Services;
 using VelaShell.Services.Ssh;
 
 namespace VelaShell.ViewModels;
@@ -15,11 +16,20 @@ public sealed class MainWindowViewModel : ReactiveObject
 {
     private readonly SshConnector _connector;
     private readonly ISessionRepository _sessions;
+    private readonly AppSettings _settings;
     private TerminalTabViewModel? _activeTerminal;
 
     public MainWindowViewModel(DockWorkspace workspace, SidebarViewModel sidebar, SshConnector connector, ISessionRepository sessions,
-        StatusBarViewModel statusBar, ToastHostViewModel toasts, NotificationPanelViewModel notifications)
+        StatusBarViewModel statusBar, ToastHostViewModel toasts, NotificationPanelViewModel notifications,
+        QuickCommandRunnerViewModel quickCommands, ISettingsService settings)
     {
+        QuickCommands = quickCommands;
+        _settings = settings.Settings;
+        _settings.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName == nameof(AppSettings.ShowQuickCommandsPanel))
+                this.RaisePropertyChanged(nameof(IsQuickCommandsVisible));
+        };
         Workspace = workspace;
         Sidebar = sidebar;
         _connector = connector;
@@ -48,6 +58,10 @@ public sealed class MainWindowViewModel : ReactiveObject
     public ToastHostViewModel Toasts { get; }
     public NotificationPanelViewModel Notifications { get; }
     public ReactiveCommand<RxVoid, RxVoid> ToggleNotificationsCommand { get; }
+    public QuickCommandRunnerViewModel QuickCommands { get; }
+
+    /// <summary>The quick-commands panel shows beside a terminal while the Options page keeps it on.</summary>
+    public bool IsQuickCommandsVisible => _settings.ShowQuickCommandsPanel && _activeTerminal is not null;
 
     /// <summary>The active terminal's resource monitor while the status bar shows it.</summary>
     public ResourceMonitorViewModel? Monitor => StatusBar.IsMonitorOpen && _activeTerminal?.IsConnected == true ? _activeTerminal.ResourceMonitor : null;
@@ -106,5 +120,8 @@ public sealed class MainWindowViewModel : ReactiveObject
         if (terminal is not null)
             StatusBar.CurrentEncoding = terminal.EncodingName;
         this.RaisePropertyChanged(nameof(Monitor));
+        this.RaisePropertyChanged(nameof(IsQuickCommandsVisible));
+        if (e is null || e.PropertyName == nameof(TerminalTabViewModel.IsConnected))
+            QuickCommands.RefreshTargets();
     }
 }

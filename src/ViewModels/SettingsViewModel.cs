@@ -1,10 +1,13 @@
+using Avalonia.Data.Converters;
 using ReactiveUI;
 using ReactiveUI.Primitives;
+using VelaShell.Core.Commands;
 using VelaShell.Core.Credentials;
 using VelaShell.Core.Data;
 using VelaShell.Core.Models;
 using VelaShell.Core.Resources;
 using VelaShell.Core.Services;
+using VelaShell.Presentation.ViewModels;
 using VelaShell.Services;
 using VelaShell.ViewModels.Settings;
 
@@ -31,9 +34,11 @@ public sealed class SettingsViewModel : ReactiveObject
         [nameof(AppSettings.FileExistsAction)] = [nameof(FileExistsActionIndex)]
     };
 
-    public SettingsViewModel(ISettingsService settings, SshKeyService keys, ISharedCredentialStore credentials, ISessionRepository sessions)
+    public SettingsViewModel(ISettingsService settings, SshKeyService keys, ISharedCredentialStore credentials, ISessionRepository sessions,
+        QuickCommandStore quickCommands)
     {
         Settings = settings.Settings;
+        Snippets = new QuickCommandEditorViewModel(quickCommands);
         SharedCredentials = new SharedCredentialsViewModel(credentials, sessions);
         KeyManagement = new KeyManagementViewModel(keys);
         Options = new SettingsOptionsViewModel(Settings);
@@ -58,6 +63,7 @@ public sealed class SettingsViewModel : ReactiveObject
     public ProxySettingsViewModel Proxy { get; }
     public KeyManagementViewModel KeyManagement { get; }
     public SharedCredentialsViewModel SharedCredentials { get; }
+    public QuickCommandEditorViewModel Snippets { get; }
     public TerminalBehaviorSettings TerminalBehavior => Settings.TerminalBehavior;
 
     public IReadOnlyList<string> AvailableTerminalTypes =>
@@ -100,9 +106,15 @@ public sealed class SettingsViewModel : ReactiveObject
     public int FileExistsActionIndex { get => (int)Settings.FileExistsAction; set => Settings.FileExistsAction = (FileExistsAction)Math.Max(0, value); }
 }
 
-/// <summary>The Options page: the look of the program and its terminal.</summary>
+/// <summary>The Options page: the look of the program and its terminal; and the converters of the pages beside it.</summary>
 public sealed class SettingsOptionsViewModel(AppSettings settings)
 {
+    public static readonly IValueConverter ErrorVisibilityConverter = StringConverters.IsNotNullOrEmpty;
+    public static readonly IValueConverter CommandEditorVisibleConverter = ObjectConverters.IsNotNull;
+
+    /// <summary>Shows the override box only for built-in commands, whose IsBuiltInOverride has a value.</summary>
+    public static readonly IValueConverter BuiltInOverrideHintVisibleConverter = new FuncValueConverter<bool?, bool>(value => value.HasValue);
+
     public AppSettings Appearance { get; } = settings;
 }
 

@@ -25,7 +25,8 @@ public partial class SettingsWindow : Window
         new("SetTransfer_Title", _ => new TransferSettingsPage()),
         new("SetProxy_Title", vm => new ProxySettingsPage { DataContext = vm.Proxy }),
         new("SetKeys_Title", _ => new KeyManagementPage()),
-        new("SetCred_Title", _ => new SharedCredentialsPage())
+        new("SetCred_Title", _ => new SharedCredentialsPage()),
+        new("Settings_QuickCommands", _ => new ThemeVariantScope { RequestedThemeVariant = ThemeVariant.Light, Child = new SettingsQuickCommandsPage() })
     ];
 
     private readonly Dictionary<SettingsPageEntry, Control> _created = [];

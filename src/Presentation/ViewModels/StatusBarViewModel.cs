@@ -64,6 +64,27 @@ public sealed class StatusBarViewModel : ReactiveObject
     public ReactiveCommand<RxVoid, RxVoid> ToggleMonitorCommand { get; }
 
     public ObservableCollection<BackgroundActivityItem> BackgroundActivities { get; } = [];
+
+    /// <summary>Lists a background job, with its progress, until the returned handle is disposed; any thread may call it.</summary>
+    public IDisposable Track(BackgroundActivityItem item)
+    {
+        void Changed(object? sender, System.ComponentModel.PropertyChangedEventArgs e) => RaiseActivityChanged();
+        Avalonia.Threading.Dispatcher.UIThread.Post(() =>
+        {
+            item.PropertyChanged += Changed;
+            BackgroundActivities.Add(item);
+        });
+        return new Ending(() => Avalonia.Threading.Dispatcher.UIThread.Post(() =>
+        {
+            item.PropertyChanged -= Changed;
+            BackgroundActivities.Remove(item);
+        }));
+    }
+
+    private sealed class Ending(Action end) : IDisposable
+    {
+        public void Dispose() => end();
+    }
     public bool HasBackgroundActivities => BackgroundActivities.Count > 0;
     public string BackgroundActivitySummary => string.Join(Environment.NewLine, BackgroundActivities.Select(a => a.Title));
     public string BackgroundActivityText => BackgroundActivities.Count == 1
