@@ -79,6 +79,8 @@ public partial class App : Application
         services.AddSingleton(_ => new QuickCommandStore(AppPaths.FileIn("quick-commands.json")));
         services.AddSingleton<QuickCommandRunnerViewModel>();
         services.AddSingleton<SettingsViewModel>();
+        services.AddSingleton<FileTransferViewModel>();
+        services.AddSingleton(_ => new JsonBookmarkStore(AppPaths.FileIn("bookmarks.json")));
         services.AddSingleton<IHostKeyPrompt, DialogHostKeyPrompt>();
         services.AddSingleton<ILoginPrompt, DialogLoginPrompt>();
         services.AddSingleton<ISharedCredentialPrompt, DialogSharedCredentialPrompt>();

@@ -5,6 +5,7 @@ using VelaShell.Core.Data;
 using VelaShell.Core.Models;
 using VelaShell.Core.Resources;
 using VelaShell.Docking;
+using VelaShell.Docking.ViewModels;
 using VelaShell.Presentation.ViewModels;
 using VelaShell.Services;
 using VelaShell.Services.Ssh;
@@ -17,12 +18,14 @@ public sealed class MainWindowViewModel : ReactiveObject
     private readonly SshConnector _connector;
     private readonly ISessionRepository _sessions;
     private readonly AppSettings _settings;
+    private readonly JsonBookmarkStore _bookmarks;
     private TerminalTabViewModel? _activeTerminal;
 
     public MainWindowViewModel(DockWorkspace workspace, SidebarViewModel sidebar, SshConnector connector, ISessionRepository sessions,
         StatusBarViewModel statusBar, ToastHostViewModel toasts, NotificationPanelViewModel notifications,
-        QuickCommandRunnerViewModel quickCommands, ISettingsService settings)
+        QuickCommandRunnerViewModel quickCommands, ISettingsService settings, FileTransferViewModel transfers, JsonBookmarkStore bookmarks)
     {
+        (Transfers, _bookmarks) = (transfers, bookmarks);
         QuickCommands = quickCommands;
         _settings = settings.Settings;
         _settings.PropertyChanged += (_, e) =>
@@ -59,6 +62,7 @@ public sealed class MainWindowViewModel : ReactiveObject
     public NotificationPanelViewModel Notifications { get; }
     public ReactiveCommand<RxVoid, RxVoid> ToggleNotificationsCommand { get; }
     public QuickCommandRunnerViewModel QuickCommands { get; }
+    public FileTransferViewModel Transfers { get; }
 
     /// <summary>The quick-commands panel shows beside a terminal while the Options page keeps it on.</summary>
     public bool IsQuickCommandsVisible => _settings.ShowQuickCommandsPanel && _activeTerminal is not null;
@@ -75,6 +79,8 @@ public sealed class MainWindowViewModel : ReactiveObject
         document.Connected += (connecting, opened) =>
         {
             Workspace.Replace(connecting, opened);
+            if (opened is TerminalDocument { Terminal: { } shell } && _settings.TerminalBehavior.AutoOpenFileBrowser)
+                OpenSftp(shell.Session);
             if (opened is TerminalDocument { Terminal: { } terminal })
                 terminal.PropertyChanged += (_, e) =>
                 {
@@ -84,6 +90,46 @@ public sealed class MainWindowViewModel : ReactiveObject
         };
         Workspace.Open(document);
         document.Start();
+        return document;
+    }
+
+    /// <summary>Opens a connecting tab for the session's SFTP tab; once connected, the tab takes its place.</summary>
+    public ConnectingDocument OpenSftp(SessionProfile profile)
+    {
+        var document = new ConnectingDocument("SFTP · " + profile.DisplayName, profile.Target, async (progress, cancellationToken) =>
+        {
+            var session = await _connector.ConnectAsync(_sessions.Find(profile.Id) ?? profile, progress, cancellationToken);
+            try
+            {
+                return await CreateSftpAsync(session, ownsSession: true, cancellationToken);
+            }
+            catch
+            {
+                session.Dispose();
+                throw;
+            }
+        });
+        document.Connected += (connecting, opened) => Workspace.Replace(connecting, opened);
+        Workspace.Open(document);
+        document.Start();
+        return document;
+    }
+
+    /// <summary>An SFTP tab over a terminal's connection, opened beside it.</summary>
+    private void OpenSftp(SshSession session)
+    {
+        var document = new ConnectingDocument("SFTP · " + session.Profile.DisplayName, session.Profile.Target,
+            (_, cancellationToken) => CreateSftpAsync(session, ownsSession: false, cancellationToken));
+        document.Connected += (connecting, opened) => Workspace.Replace(connecting, opened);
+        Workspace.Open(document);
+        document.Start();
+    }
+
+    private async Task<DockTabViewModel> CreateSftpAsync(SshSession session, bool ownsSession, CancellationToken cancellationToken)
+    {
+        var sftp = await _connector.OpenSftpAsync(session, cancellationToken);
+        var document = new SftpDocumentViewModel(session, sftp, ownsSession, _settings, Transfers, _bookmarks, StatusBar);
+        await document.LoadAsync();
         return document;
     }
 

@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using VelaShell.Core.Models;
 using VelaShell.PluginSdk.Protocols;
+using VelaShell.Services.Sftp;
 
 namespace VelaShell.ViewModels;
 
@@ -23,3 +24,10 @@ public sealed record DualSftpEndpoint(SessionProfile Profile, Guid SessionId, Ss
 
 /// <summary>Represents one breadcrumb segment in the Dual-pane path bar.</summary>
 public sealed record BreadcrumbSegment(string Name, string Path);
+
+/// <summary>A remote file pane: a server's files over SFTP.</summary>
+public sealed class SftpPaneViewModel(SftpFileSystem files, AppSettings settings)
+    : FileListViewModel(files, settings, files.Client.WorkingDirectory)
+{
+    public SftpFileSystem Remote { get; } = files;
+}

@@ -96,6 +96,14 @@ public partial class MainWindow : Window
             vm.Connect(profile);
     }
 
+    private void OpenSftp_Click(object? sender, RoutedEventArgs e)
+    {
+        if (ViewModel is not { } vm)
+            return;
+        foreach (var profile in vm.Sidebar.Selected)
+            vm.OpenSftp(profile);
+    }
+
     private void Diagnose_Click(object? sender, RoutedEventArgs e)
     {
         if (ViewModel?.Sidebar.Selected.FirstOrDefault() is not { } profile)

@@ -94,6 +94,24 @@ public sealed class SshConnector(
         }
     }
 
+    /// <summary>An SFTP channel on a connected session's login; the server's key is checked as at connect.</summary>
+    public async Task<SftpClient> OpenSftpAsync(SshSession session, CancellationToken cancellationToken)
+    {
+        var sftp = new SftpClient(session.Client.ConnectionInfo);
+        sftp.HostKeyReceived += (_, e) => e.CanTrust = verifier
+            .VerifyAsync(new HostKeyInfo(session.Profile.Host, session.Profile.Port, e.HostKeyName, e.HostKey)).GetAwaiter().GetResult();
+        try
+        {
+            await sftp.ConnectAsync(cancellationToken);
+            return sftp;
+        }
+        catch
+        {
+            sftp.Dispose();
+            throw;
+        }
+    }
+
     /// <summary>Before a shared credential that failed or changed, or that another session used last, the user says whether to go on.</summary>
     private async Task ConfirmSharedCredentialAsync(SessionProfile profile)
     {
