@@ -115,6 +115,44 @@ public sealed class MainWindowViewModel : ReactiveObject
         return document;
     }
 
+    /// <summary>A dual SFTP tab over two sessions, or one session twice, each side on a connection of its own.</summary>
+    public ConnectingDocument OpenDualSftp(SessionProfile left, SessionProfile right)
+    {
+        var document = new ConnectingDocument($"SFTP · {left.DisplayName} ⇄ {right.DisplayName}", right.Target, async (progress, cancellationToken) =>
+        {
+            var opened = new List<IDisposable>();
+            try
+            {
+                async Task<(DualSftpEndpoint, Renci.SshNet.SftpClient)> EndpointAsync(SessionProfile profile)
+                {
+                    var session = await _connector.ConnectAsync(_sessions.Find(profile.Id) ?? profile, progress, cancellationToken);
+                    opened.Add(session);
+                    var sftp = await _connector.OpenSftpAsync(session, cancellationToken);
+                    opened.Add(sftp);
+                    return (new DualSftpEndpoint(profile, Guid.NewGuid(), session, (_, _) =>
+                    {
+                        session.Dispose();
+                        return Task.CompletedTask;
+                    }) { Protocol = PluginSdk.Protocols.ProtocolDescriptor.Sftp }, sftp);
+                }
+                var (leftEnd, leftSftp) = await EndpointAsync(left);
+                var (rightEnd, rightSftp) = await EndpointAsync(right);
+                var dual = new DualSftpDocumentViewModel(leftEnd, leftSftp, rightEnd, rightSftp, _settings, Transfers);
+                await dual.LoadAsync();
+                return dual;
+            }
+            catch
+            {
+                opened.ForEach(d => d.Dispose());
+                throw;
+            }
+        });
+        document.Connected += (connecting, opened) => Workspace.Replace(connecting, opened);
+        Workspace.Open(document);
+        document.Start();
+        return document;
+    }
+
     /// <summary>An SFTP tab over a terminal's connection, opened beside it.</summary>
     private void OpenSftp(SshSession session)
     {

@@ -104,6 +104,13 @@ public partial class MainWindow : Window
             vm.OpenSftp(profile);
     }
 
+    /// <summary>Two selected sessions side by side; one selected session opens twice.</summary>
+    private void OpenDualSftp_Click(object? sender, RoutedEventArgs e)
+    {
+        if (ViewModel is { Sidebar.Selected: { Count: > 0 } selected } vm)
+            vm.OpenDualSftp(selected[0], selected[^1]);
+    }
+
     private void Diagnose_Click(object? sender, RoutedEventArgs e)
     {
         if (ViewModel?.Sidebar.Selected.FirstOrDefault() is not { } profile)
