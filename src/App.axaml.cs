@@ -4,6 +4,7 @@ using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Threading;
 using VelaShell.Controls;
 using VelaShell.Core.Models;
+using VelaShell.Core.Recording;
 using Avalonia.Markup.Xaml;
 using Microsoft.Extensions.DependencyInjection;
 using VelaShell.Core.Commands;
@@ -29,12 +30,15 @@ public partial class App : Application
     {
         Services = ConfigureServices();
         AppearanceApplier.Attach(this, Services.GetRequiredService<ISettingsService>().Settings);
+        Services.GetRequiredService<SecurityAlerts>();
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
             var splash = ShowSplash(Services.GetRequiredService<ISettingsService>().Settings);
             desktop.MainWindow = CreateMainWindow();
             if (splash is not null)
                 desktop.MainWindow.Opened += (_, _) => DispatcherTimer.RunOnce(splash.Close, TimeSpan.FromSeconds(1.5));
+            var window = MainWindow!;
+            window.Opened += (_, _) => FireAndForget.Run(() => Services.GetRequiredService<ExternalLaunch>().HandleAsync(desktop.Args ?? [], window), nameof(ExternalLaunch));
         }
         base.OnFrameworkInitializationCompleted();
     }
@@ -72,6 +76,10 @@ public partial class App : Application
     {
         var services = new ServiceCollection();
         services.AddSingleton<ISettingsService>(_ => JsonSettingsService.Load(AppPaths.SettingsFile));
+        services.AddSingleton<IAuditLogService>(sp => new JsonLinesAuditLogService(AppPaths.FileIn("audit.log"), sp.GetRequiredService<ISettingsService>()));
+        services.AddSingleton<ISessionRecordingStore>(_ => new AsciicastRecordingStore(AppPaths.FileIn("recordings")));
+        services.AddSingleton<SecurityAlerts>();
+        services.AddSingleton<ExternalLaunch>();
         services.AddSingleton<ISessionRepository>(_ => new JsonSessionRepository(AppPaths.FileIn("sessions.json")));
         services.AddSingleton<ISharedCredentialStore>(_ => new JsonSharedCredentialStore(AppPaths.FileIn("credentials.json"), AppPaths.FileIn("credential-secrets.json")));
         services.AddSingleton<IKnownHostStore>(_ => new JsonKnownHostStore(AppPaths.FileIn("known_hosts.json")));

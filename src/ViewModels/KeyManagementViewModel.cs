@@ -4,6 +4,7 @@ using Renci.SshNet.Common;
 using VelaShell.Core.Resources;
 using VelaShell.Core.Services;
 using VelaShell.Core.Ssh;
+using VelaShell.Services;
 
 namespace VelaShell.ViewModels;
 
@@ -11,14 +12,17 @@ namespace VelaShell.ViewModels;
 public sealed class KeyManagementViewModel : ReactiveObject
 {
     private readonly SshKeyService _keys;
+    private readonly IAuditLogService _audit;
     private IReadOnlyList<SshKeyInfo> _all = [];
 
-    public KeyManagementViewModel(SshKeyService keys)
+    public KeyManagementViewModel(SshKeyService keys, IAuditLogService audit)
     {
         _keys = keys;
+        _audit = audit;
         GenerateKeyCommand = ReactiveCommand.Create(() =>
         {
             var key = _keys.Generate(SelectedAlgorithmIndex);
+            audit.Record("Key", "Generated", null, $"{key.Name} {key.KeyType} {key.Fingerprint}");
             Reload();
             StatusMessage = Strings.Format("SetKeys_Generated", key.Name, key.Fingerprint);
         });
@@ -52,6 +56,7 @@ public sealed class KeyManagementViewModel : ReactiveObject
         try
         {
             var key = _keys.Import(path, passphrase);
+            _audit.Record("Key", "Imported", null, $"{key.Name} {key.KeyType} {key.Fingerprint}");
             Reload();
             StatusMessage = Strings.Format("SetKeys_Imported", key.Name, key.Fingerprint);
             return true;
@@ -70,6 +75,7 @@ public sealed class KeyManagementViewModel : ReactiveObject
     public void Delete(SshKeyInfo key)
     {
         _keys.Delete(key);
+        _audit.Record("Key", "Deleted", null, $"{key.Name} {key.Fingerprint}");
         Reload();
         StatusMessage = Strings.Format("SetKeys_Deleted", key.Name);
     }

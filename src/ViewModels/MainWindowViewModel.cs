@@ -19,12 +19,15 @@ public sealed class MainWindowViewModel : ReactiveObject
     private readonly ISessionRepository _sessions;
     private readonly AppSettings _settings;
     private readonly JsonBookmarkStore _bookmarks;
+    private readonly Core.Recording.ISessionRecordingStore _recordings;
     private TerminalTabViewModel? _activeTerminal;
 
     public MainWindowViewModel(DockWorkspace workspace, SidebarViewModel sidebar, SshConnector connector, ISessionRepository sessions,
         StatusBarViewModel statusBar, ToastHostViewModel toasts, NotificationPanelViewModel notifications,
-        QuickCommandRunnerViewModel quickCommands, ISettingsService settings, FileTransferViewModel transfers, JsonBookmarkStore bookmarks)
+        QuickCommandRunnerViewModel quickCommands, ISettingsService settings, FileTransferViewModel transfers, JsonBookmarkStore bookmarks,
+        Core.Recording.ISessionRecordingStore recordings)
     {
+        _recordings = recordings;
         (Transfers, _bookmarks) = (transfers, bookmarks);
         QuickCommands = quickCommands;
         _settings = settings.Settings;
@@ -75,7 +78,12 @@ public sealed class MainWindowViewModel : ReactiveObject
     {
         var document = new ConnectingDocument(profile.DisplayName, profile.Target,
             async (progress, cancellationToken) =>
-                new TerminalDocument(await TerminalTabViewModel.OpenAsync(await _connector.ConnectAsync(_sessions.Find(profile.Id) ?? profile, progress, cancellationToken))));
+            {
+                var terminal = await TerminalTabViewModel.OpenAsync(await _connector.ConnectAsync(_sessions.Find(profile.Id) ?? profile, progress, cancellationToken));
+                if (_settings.AutoRecordSessions)
+                    terminal.Recorder = _recordings.Start(terminal.Session.Profile, 120, 32);
+                return new TerminalDocument(terminal);
+            });
         document.Connected += (connecting, opened) =>
         {
             Workspace.Replace(connecting, opened);

@@ -31,16 +31,26 @@ public sealed class SettingsViewModel : ReactiveObject
         [nameof(AppSettings.TerminalFont)] = [nameof(TerminalFont)],
         [nameof(AppSettings.TerminalFontSize)] = [nameof(TerminalFontSize)],
         [nameof(AppSettings.DoubleClickAction)] = [nameof(DoubleClickActionIndex)],
-        [nameof(AppSettings.FileExistsAction)] = [nameof(FileExistsActionIndex)]
+        [nameof(AppSettings.FileExistsAction)] = [nameof(FileExistsActionIndex)],
+        [nameof(AppSettings.TrustedLaunchTargets)] = [nameof(HasTrustedLaunchTargets), nameof(TrustedLaunchTargetsSummary)]
     };
 
+    private readonly IKnownHostStore _knownHosts;
+
     public SettingsViewModel(ISettingsService settings, SshKeyService keys, ISharedCredentialStore credentials, ISessionRepository sessions,
-        QuickCommandStore quickCommands)
+        QuickCommandStore quickCommands, IKnownHostStore knownHosts, IAuditLogService audit)
     {
         Settings = settings.Settings;
+        _knownHosts = knownHosts;
+        RemoveKnownHostCommand = ReactiveCommand.Create<KnownHost>(host =>
+        {
+            knownHosts.Remove(host);
+            Reload();
+        });
+        ClearTrustedLaunchTargetsCommand = ReactiveCommand.Create(() => { Settings.TrustedLaunchTargets = []; });
         Snippets = new QuickCommandEditorViewModel(quickCommands);
-        SharedCredentials = new SharedCredentialsViewModel(credentials, sessions);
-        KeyManagement = new KeyManagementViewModel(keys);
+        SharedCredentials = new SharedCredentialsViewModel(credentials, sessions, audit);
+        KeyManagement = new KeyManagementViewModel(keys, audit);
         Options = new SettingsOptionsViewModel(Settings);
         Proxy = new ProxySettingsViewModel(settings);
         SetAccentColorCommand = ReactiveCommand.Create<string>(color => { Settings.AccentColor = color; });
@@ -101,6 +111,24 @@ public sealed class SettingsViewModel : ReactiveObject
     }
 
     public IReadOnlyList<string> SchemeSwatches => [.. Settings.AnsiNormalColors, .. Settings.AnsiBrightColors];
+
+    public IReadOnlyList<KnownHost> KnownHosts => _knownHosts.GetAll();
+    public bool HasKnownHosts => KnownHosts.Count > 0;
+
+    /// <summary>Hides the addresses of the known hosts on the Security page; nothing else changes.</summary>
+    public bool MaskKnownHostAddresses { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public ReactiveCommand<KnownHost, RxVoid> RemoveKnownHostCommand { get; }
+
+    public bool HasTrustedLaunchTargets => Settings.TrustedLaunchTargets.Count > 0;
+    public string TrustedLaunchTargetsSummary => string.Join(", ", Settings.TrustedLaunchTargets);
+    public ReactiveCommand<RxVoid, RxVoid> ClearTrustedLaunchTargetsCommand { get; }
+
+    /// <summary>Reads the stores that change outside the settings window again, as it opens.</summary>
+    public void Reload()
+    {
+        this.RaisePropertyChanged(nameof(KnownHosts));
+        this.RaisePropertyChanged(nameof(HasKnownHosts));
+    }
 
     public int DoubleClickActionIndex { get => (int)Settings.DoubleClickAction; set => Settings.DoubleClickAction = (DoubleClickAction)Math.Max(0, value); }
     public int FileExistsActionIndex { get => (int)Settings.FileExistsAction; set => Settings.FileExistsAction = (FileExistsAction)Math.Max(0, value); }

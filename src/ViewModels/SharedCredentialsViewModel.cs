@@ -2,6 +2,7 @@ using ReactiveUI;
 using VelaShell.Core.Credentials;
 using VelaShell.Core.Data;
 using VelaShell.Core.Resources;
+using VelaShell.Services;
 
 namespace VelaShell.ViewModels;
 
@@ -21,8 +22,11 @@ public sealed class SharedCredentialsViewModel : ReactiveObject
     private readonly ISharedCredentialStore _store;
     private readonly ISessionRepository _sessions;
 
-    public SharedCredentialsViewModel(ISharedCredentialStore store, ISessionRepository sessions)
+    private readonly IAuditLogService _audit;
+
+    public SharedCredentialsViewModel(ISharedCredentialStore store, ISessionRepository sessions, IAuditLogService audit)
     {
+        _audit = audit;
         _store = store;
         _sessions = sessions;
         sessions.Changed += (_, _) => Reload();
@@ -51,6 +55,7 @@ public sealed class SharedCredentialsViewModel : ReactiveObject
             && (before.Username, before.Password, before.PrivateKeyPath, before.PrivateKeyPassphrase)
             != (credential.Username, credential.Password, credential.PrivateKeyPath, credential.PrivateKeyPassphrase);
         _store.Save(credential);
+        _audit.Record("Credential", "Saved", null, credential.Name);
         StatusMessage = Strings.Format("SetCred_Saved", credential.Name);
         Reload();
     }
@@ -58,6 +63,7 @@ public sealed class SharedCredentialsViewModel : ReactiveObject
     public void Delete(SharedCredentialRow row)
     {
         _store.Delete(row.Credential.Id);
+        _audit.Record("Credential", "Deleted", null, $"{row.Name} ({row.UsageCount})");
         StatusMessage = Strings.Format("SetCred_Deleted", row.Name);
         Reload();
     }

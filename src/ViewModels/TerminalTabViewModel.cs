@@ -168,14 +168,16 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
         if (_raw.Length < size)
             (_raw, _chars) = (new byte[size], new char[size]);
         var count = _shell.Read(_raw, 0, size);
-        if (_encoding is UTF8Encoding)
-        {
+        if (_encoding is not UTF8Encoding)
+            count = Encoding.UTF8.GetBytes(_chars.AsSpan(0, _decoder.GetChars(_raw, 0, count, _chars, 0)), buffer);
+        else
             _raw.AsSpan(0, count).CopyTo(buffer);
-            return count;
-        }
-        var decoded = _decoder.GetChars(_raw, 0, count, _chars, 0);
-        return Encoding.UTF8.GetBytes(_chars.AsSpan(0, decoded), buffer);
+        Recorder?.Write(buffer[..count]);
+        return count;
     }
+
+    /// <summary>Records the output while Settings.AutoRecordSessions was on when the terminal opened.</summary>
+    public Core.Recording.ISessionRecorder? Recorder { get; set; }
 
     private sealed class TerminalStream(TerminalTabViewModel terminal) : Stream
     {
@@ -228,6 +230,7 @@ public sealed class TerminalTabViewModel : ReactiveObject, IDisposable
         _latencyTimer.Stop();
         SyncInputChannels.Leave(this);
         _shell.Dispose();
+        Recorder?.Dispose();
         Session.Dispose();
         ConnectionStatus = SessionStatus.Disconnected;
     }

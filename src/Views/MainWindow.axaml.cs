@@ -49,7 +49,9 @@ public partial class MainWindow : Window
     /// <summary>Opens the settings window at the page of <paramref name="pageKey"/>.</summary>
     public SettingsWindow OpenSettings(string pageKey)
     {
-        var window = new SettingsWindow(Services.GetRequiredService<SettingsViewModel>(), pageKey);
+        var settings = Services.GetRequiredService<SettingsViewModel>();
+        settings.Reload();
+        var window = new SettingsWindow(settings, pageKey);
         window.Show(this);
         return window;
     }

@@ -26,6 +26,7 @@ public partial class SettingsWindow : Window
         new("SetProxy_Title", vm => new ProxySettingsPage { DataContext = vm.Proxy }),
         new("SetKeys_Title", _ => new KeyManagementPage()),
         new("SetCred_Title", _ => new SharedCredentialsPage()),
+        new("SetSecurity_Title", _ => new SecurityAuditPage()),
         new("Settings_QuickCommands", _ => new ThemeVariantScope { RequestedThemeVariant = ThemeVariant.Light, Child = new SettingsQuickCommandsPage() })
     ];
 

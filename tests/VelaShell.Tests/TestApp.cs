@@ -8,7 +8,7 @@ using VelaShell.Tests;
 
 namespace VelaShell.Tests;
 
-/// <summary>The program's own App on the headless platform, with its config folder in a fresh temp folder.</summary>
+/// <summary>The program's own App on the headless platform, with its config and data folders in a fresh temp folder.</summary>
 public static class TestApp
 {
     public static readonly string ConfigHome = Directory.CreateTempSubdirectory("velashell-tests-").FullName;
@@ -16,6 +16,7 @@ public static class TestApp
     public static AppBuilder BuildAvaloniaApp()
     {
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(ConfigHome, "data"));
         return AppBuilder.Configure<App>()
             .UseHeadless(new AvaloniaHeadlessPlatformOptions())
             .UseReactiveUI(_ => { });

@@ -134,6 +134,19 @@ public sealed class AppSettings : ReactiveObject
 
     public TerminalBehaviorSettings TerminalBehavior { get; set; } = new();
 
+    public bool AutoRecordSessions { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public int AuditLogRetentionDays { get; set => this.RaiseAndSetIfChanged(ref field, value); } = 90;
+    public bool AllowExternalLaunch { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool ConfirmExternalLaunch { get; set => this.RaiseAndSetIfChanged(ref field, value); } = true;
+    public bool RegisterProtocolHandlers { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+
+    /// <summary>ssh:// targets the user trusts to connect without asking.</summary>
+    public List<string> TrustedLaunchTargets { get; set => this.RaiseAndSetIfChanged(ref field, value); } = [];
+    public bool AlertInApp { get; set => this.RaiseAndSetIfChanged(ref field, value); } = true;
+    public bool AlertSound { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public bool AlertWebhookEnabled { get; set => this.RaiseAndSetIfChanged(ref field, value); }
+    public string AlertWebhookUrl { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "";
+
     public string DefaultDownloadDir { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "";
     public string RemoteEditorPath { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "";
     public DoubleClickAction DoubleClickAction { get; set => this.RaiseAndSetIfChanged(ref field, value); }

@@ -59,20 +59,29 @@ public interface IHostKeyPrompt
 }
 
 /// <summary>Decides whether a server's key is trusted, from the known-hosts store, the settings and the user.</summary>
-public sealed class HostKeyVerifier(IKnownHostStore knownHosts, ISettingsService settings, IHostKeyPrompt prompt)
+public sealed class HostKeyVerifier(IKnownHostStore knownHosts, ISettingsService settings, IHostKeyPrompt prompt, IAuditLogService audit)
 {
     public async Task<bool> VerifyAsync(HostKeyInfo key)
     {
         var known = knownHosts.Find(key.Host, key.Port);
         if (known is not null && known.Fingerprint == key.Fingerprint)
             return true;
+        var where = $"{key.Host}:{key.Port} {key.KeyType} {key.Fingerprint}";
         if (known is not null && settings.Settings.BlockOnHostKeyChange)
+        {
+            audit.Record("HostKey", "Changed key blocked", null, $"{where} (was {known.Fingerprint})", isProblem: true);
             throw new HostKeyChangedException(key, known);
+        }
         var decision = known is null && !settings.Settings.ConfirmFirstHostKey
             ? HostKeyDecision.TrustPermanently
             : await prompt.AskAsync(key, known);
         if (decision == HostKeyDecision.TrustPermanently)
             knownHosts.Trust(new KnownHost(key.Host, key.Port, key.KeyType, key.Fingerprint));
+        if (known is not null)
+            audit.Record("HostKey", decision == HostKeyDecision.Reject ? "Changed key rejected" : "Changed key trusted", null,
+                $"{where} (was {known.Fingerprint})", isProblem: true);
+        else if (decision != HostKeyDecision.Reject)
+            audit.Record("HostKey", decision == HostKeyDecision.TrustPermanently ? "Trusted" : "Trusted once", null, where);
         return decision != HostKeyDecision.Reject;
     }
 }

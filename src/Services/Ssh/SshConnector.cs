@@ -34,11 +34,27 @@ public sealed class SshConnector(
     HostKeyVerifier verifier,
     ILoginPrompt loginPrompt,
     ISharedCredentialPrompt sharedCredentialPrompt,
-    SshKeyService keys)
+    SshKeyService keys,
+    IAuditLogService audit)
 {
     public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
 
     public async Task<SshSession> ConnectAsync(SessionProfile profile, IProgress<string>? progress, CancellationToken cancellationToken)
+    {
+        try
+        {
+            var session = await OpenAsync(profile, progress, cancellationToken);
+            audit.Record("Connection", "Connected", profile, profile.Target);
+            return session;
+        }
+        catch (Exception ex) when (!cancellationToken.IsCancellationRequested)
+        {
+            audit.Record("Connection", "Connect failed", profile, $"{profile.Target}: {ex.Message}", isProblem: true);
+            throw;
+        }
+    }
+
+    private async Task<SshSession> OpenAsync(SessionProfile profile, IProgress<string>? progress, CancellationToken cancellationToken)
     {
         SshSession? jump = null;
         ForwardedPortLocal? tunnel = null;
