@@ -108,6 +108,8 @@ public class SecurityTests
         var window = Loopback.MainWindow();
         var launch = Loopback.Service<ExternalLaunch>();
         var link = $"ssh://{Loopback.User}@{Loopback.Host}:{Loopback.Port}";
+        var sessions = Loopback.Service<ISessionRepository>();
+        sessions.Delete(sessions.GetAll().Where(s => s.Target == $"{Loopback.User}@{Loopback.Host}:{Loopback.Port}").Select(s => s.Id));
         Assert.Null(Loopback.Await(launch.HandleAsync([link], window)));
         (Settings.AllowExternalLaunch, Settings.ConfirmExternalLaunch, Settings.TrustedLaunchTargets) = (true, true, []);
         try
