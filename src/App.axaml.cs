@@ -79,6 +79,9 @@ public partial class App : Application
         services.AddSingleton<IAuditLogService>(sp => new JsonLinesAuditLogService(AppPaths.FileIn("audit.log"), sp.GetRequiredService<ISettingsService>()));
         services.AddSingleton<ISessionRecordingStore>(_ => new AsciicastRecordingStore(AppPaths.FileIn("recordings")));
         services.AddSingleton<SecurityAlerts>();
+        services.AddSingleton(_ => new XServerEngine(AppPaths.FileIn("xserver.json")));
+        services.AddSingleton<XServerToggleViewModel>();
+        services.AddSingleton<VelaShell.ViewModels.Settings.XServerSettingsPageViewModel>();
         services.AddSingleton<ExternalLaunch>();
         services.AddSingleton<ISessionRepository>(_ => new JsonSessionRepository(AppPaths.FileIn("sessions.json")));
         services.AddSingleton<ISharedCredentialStore>(_ => new JsonSharedCredentialStore(AppPaths.FileIn("credentials.json"), AppPaths.FileIn("credential-secrets.json")));

@@ -25,8 +25,9 @@ public sealed class MainWindowViewModel : ReactiveObject
     public MainWindowViewModel(DockWorkspace workspace, SidebarViewModel sidebar, SshConnector connector, ISessionRepository sessions,
         StatusBarViewModel statusBar, ToastHostViewModel toasts, NotificationPanelViewModel notifications,
         QuickCommandRunnerViewModel quickCommands, ISettingsService settings, FileTransferViewModel transfers, JsonBookmarkStore bookmarks,
-        Core.Recording.ISessionRecordingStore recordings)
+        Core.Recording.ISessionRecordingStore recordings, XServerToggleViewModel xServer)
     {
+        XServerToggle = xServer;
         _recordings = recordings;
         (Transfers, _bookmarks) = (transfers, bookmarks);
         QuickCommands = quickCommands;
@@ -66,6 +67,7 @@ public sealed class MainWindowViewModel : ReactiveObject
     public ReactiveCommand<RxVoid, RxVoid> ToggleNotificationsCommand { get; }
     public QuickCommandRunnerViewModel QuickCommands { get; }
     public FileTransferViewModel Transfers { get; }
+    public XServerToggleViewModel XServerToggle { get; }
 
     /// <summary>The quick-commands panel shows beside a terminal while the Options page keeps it on.</summary>
     public bool IsQuickCommandsVisible => _settings.ShowQuickCommandsPanel && _activeTerminal is not null;

@@ -38,8 +38,9 @@ public sealed class SettingsViewModel : ReactiveObject
     private readonly IKnownHostStore _knownHosts;
 
     public SettingsViewModel(ISettingsService settings, SshKeyService keys, ISharedCredentialStore credentials, ISessionRepository sessions,
-        QuickCommandStore quickCommands, IKnownHostStore knownHosts, IAuditLogService audit)
+        QuickCommandStore quickCommands, IKnownHostStore knownHosts, IAuditLogService audit, XServerSettingsPageViewModel xServer)
     {
+        XServer = xServer;
         Settings = settings.Settings;
         _knownHosts = knownHosts;
         RemoveKnownHostCommand = ReactiveCommand.Create<KnownHost>(host =>
@@ -74,6 +75,7 @@ public sealed class SettingsViewModel : ReactiveObject
     public KeyManagementViewModel KeyManagement { get; }
     public SharedCredentialsViewModel SharedCredentials { get; }
     public QuickCommandEditorViewModel Snippets { get; }
+    public XServerSettingsPageViewModel XServer { get; }
     public TerminalBehaviorSettings TerminalBehavior => Settings.TerminalBehavior;
 
     public IReadOnlyList<string> AvailableTerminalTypes =>

@@ -27,7 +27,8 @@ public partial class SettingsWindow : Window
         new("SetKeys_Title", _ => new KeyManagementPage()),
         new("SetCred_Title", _ => new SharedCredentialsPage()),
         new("SetSecurity_Title", _ => new SecurityAuditPage()),
-        new("Settings_QuickCommands", _ => new ThemeVariantScope { RequestedThemeVariant = ThemeVariant.Light, Child = new SettingsQuickCommandsPage() })
+        new("Settings_QuickCommands", _ => new ThemeVariantScope { RequestedThemeVariant = ThemeVariant.Light, Child = new SettingsQuickCommandsPage() }),
+        new("XServer_PanelTitle", vm => new XServerSettingsPage { DataContext = vm.XServer })
     ];
 
     private readonly Dictionary<SettingsPageEntry, Control> _created = [];
