@@ -79,6 +79,8 @@ public partial class App : Application
         services.AddSingleton<IAuditLogService>(sp => new JsonLinesAuditLogService(AppPaths.FileIn("audit.log"), sp.GetRequiredService<ISettingsService>()));
         services.AddSingleton<ISessionRecordingStore>(_ => new AsciicastRecordingStore(AppPaths.FileIn("recordings")));
         services.AddSingleton<SecurityAlerts>();
+        services.AddSingleton<VelaShell.Services.Update.UpdateService>();
+        services.AddSingleton<AboutViewModel>();
         services.AddSingleton(_ => new XServerEngine(AppPaths.FileIn("xserver.json")));
         services.AddSingleton<XServerToggleViewModel>();
         services.AddSingleton<VelaShell.ViewModels.Settings.XServerSettingsPageViewModel>();

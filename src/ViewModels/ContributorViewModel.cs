@@ -37,8 +37,10 @@ public sealed class ContributorViewModel : ReactiveObject
     public string Handle { get; }
     public string Display => "@" + Handle;
     public string Url => "https://github.com/" + Handle;
+    public string ProfileUrl => Url;
+    public string Name => Display;
 
-    /// <summary>Initial letter, shown under the bubble.</summary>
+    /// <summary>Initial letter, shown in the bubble until the avatar loads.</summary>
     public string Initial => Handle.Length > 0 ? Handle[..1].ToUpperInvariant() : "?";
 
     /// <summary>The circular avatar, or <c>null</c> while loading / unavailable.</summary>
@@ -71,7 +73,7 @@ public sealed class ContributorViewModel : ReactiveObject
 
         try
         {
-            // A cached file is reused as it is and never refreshed.
+            // A cached file that decodes is reused as it is and never refreshed.
             if (!File.Exists(file))
             {
                 Directory.CreateDirectory(cacheDir);
@@ -82,8 +84,16 @@ public sealed class ContributorViewModel : ReactiveObject
                 await File.WriteAllBytesAsync(file, bytes).ConfigureAwait(false);
             }
 
-            var bitmap = new Bitmap(file);
-            Avatar = bitmap;
+            try
+            {
+                Avatar = new Bitmap(file);
+            }
+            catch
+            {
+                // A cached file that does not decode (an error page, say) is dropped, so the next try downloads again.
+                File.Delete(file);
+                throw;
+            }
         }
         catch
         {

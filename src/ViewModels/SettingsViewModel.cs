@@ -38,8 +38,10 @@ public sealed class SettingsViewModel : ReactiveObject
     private readonly IKnownHostStore _knownHosts;
 
     public SettingsViewModel(ISettingsService settings, SshKeyService keys, ISharedCredentialStore credentials, ISessionRepository sessions,
-        QuickCommandStore quickCommands, IKnownHostStore knownHosts, IAuditLogService audit, XServerSettingsPageViewModel xServer)
+        QuickCommandStore quickCommands, IKnownHostStore knownHosts, IAuditLogService audit, XServerSettingsPageViewModel xServer,
+        AboutViewModel about)
     {
+        About = about;
         XServer = xServer;
         Settings = settings.Settings;
         _knownHosts = knownHosts;
@@ -76,6 +78,7 @@ public sealed class SettingsViewModel : ReactiveObject
     public SharedCredentialsViewModel SharedCredentials { get; }
     public QuickCommandEditorViewModel Snippets { get; }
     public XServerSettingsPageViewModel XServer { get; }
+    public AboutViewModel About { get; }
     public TerminalBehaviorSettings TerminalBehavior => Settings.TerminalBehavior;
 
     public IReadOnlyList<string> AvailableTerminalTypes =>

@@ -28,7 +28,8 @@ public partial class SettingsWindow : Window
         new("SetCred_Title", _ => new SharedCredentialsPage()),
         new("SetSecurity_Title", _ => new SecurityAuditPage()),
         new("Settings_QuickCommands", _ => new ThemeVariantScope { RequestedThemeVariant = ThemeVariant.Light, Child = new SettingsQuickCommandsPage() }),
-        new("XServer_PanelTitle", vm => new XServerSettingsPage { DataContext = vm.XServer })
+        new("XServer_PanelTitle", vm => new XServerSettingsPage { DataContext = vm.XServer }),
+        new("SetAbout_Title", vm => new AboutPage { DataContext = vm.About })
     ];
 
     private readonly Dictionary<SettingsPageEntry, Control> _created = [];

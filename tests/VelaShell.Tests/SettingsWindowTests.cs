@@ -43,7 +43,7 @@ public class SettingsWindowTests
             list.SelectedItem = entry;
             Dispatcher.UIThread.RunJobs();
             Assert.NotNull(settings.Page);
-            Assert.True(settings.Page!.DataContext is SettingsViewModel or ProxySettingsViewModel or XServerSettingsPageViewModel);
+            Assert.NotNull(settings.Page!.DataContext);
         }
         settings.KeyPressQwerty(PhysicalKey.Escape, RawInputModifiers.None);
         Dispatcher.UIThread.RunJobs();

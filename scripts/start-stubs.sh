@@ -1,0 +1,14 @@
+#!/usr/bin/env bash
+# Starts the stand-ins of stubs/ on 127.0.0.1 for tests and tries: the update feed on port 8790 serving
+# $VELASHELL_FEED_DIR (default /tmp/velashell-feed).
+set -euo pipefail
+cd "$(dirname "$0")/.."
+FEED_DIR=${VELASHELL_FEED_DIR:-/tmp/velashell-feed}
+pkill -f "stubs/update_feed.py serve" 2>/dev/null && sleep 0.5 || true
+mkdir -p "$FEED_DIR"
+nohup python3 stubs/update_feed.py serve "$FEED_DIR" 8790 >/dev/null 2>&1 &
+for _ in $(seq 1 50); do
+    (echo > /dev/tcp/127.0.0.1/8790) 2>/dev/null && break
+    sleep 0.1
+done
+echo "update feed on http://127.0.0.1:8790/manifest.json serving $FEED_DIR"
