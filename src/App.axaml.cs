@@ -81,6 +81,8 @@ public partial class App : Application
         services.AddSingleton<SecurityAlerts>();
         services.AddSingleton<VelaShell.Services.Update.UpdateService>();
         services.AddSingleton<AboutViewModel>();
+        services.AddSingleton(sp => new SyncViewModel(sp.GetRequiredService<ISettingsService>(), sp.GetRequiredService<ISessionRepository>(),
+            sp.GetRequiredService<QuickCommandStore>(), sp.GetRequiredService<StatusBarViewModel>(), AppPaths.ConfigDirectory));
         services.AddSingleton(_ => new XServerEngine(AppPaths.FileIn("xserver.json")));
         services.AddSingleton<XServerToggleViewModel>();
         services.AddSingleton<VelaShell.ViewModels.Settings.XServerSettingsPageViewModel>();

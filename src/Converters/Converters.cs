@@ -55,3 +55,43 @@ public sealed class StringToBrushConverter : IValueConverter
     public object ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture) =>
         throw new NotSupportedException();
 }
+
+/// <summary>A revision's device name, or a dash when it has none.</summary>
+public sealed class DeviceNameConverter : IValueConverter
+{
+    public static readonly DeviceNameConverter Instance = new();
+
+    public object Convert(object? value, Type targetType, object? parameter, CultureInfo culture) =>
+        value is string { Length: > 0 } name ? name : "—";
+
+    public object ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture) =>
+        throw new NotSupportedException();
+}
+
+/// <summary>The first seven characters of a version hash.</summary>
+public sealed class ShortShaConverter : IValueConverter
+{
+    public static readonly ShortShaConverter Instance = new();
+
+    public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture) =>
+        value is string sha ? sha[..Math.Min(7, sha.Length)] : value;
+
+    public object ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture) =>
+        throw new NotSupportedException();
+}
+
+/// <summary>A UTC time as local "yyyy-MM-dd HH:mm".</summary>
+public sealed class UtcToLocalTextConverter : IValueConverter
+{
+    public static readonly UtcToLocalTextConverter Instance = new();
+
+    public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture) => value switch
+    {
+        DateTime time => DateTime.SpecifyKind(time, DateTimeKind.Utc).ToLocalTime().ToString("yyyy-MM-dd HH:mm", culture),
+        DateTimeOffset time => time.ToLocalTime().ToString("yyyy-MM-dd HH:mm", culture),
+        _ => value
+    };
+
+    public object ConvertBack(object? value, Type targetType, object? parameter, CultureInfo culture) =>
+        throw new NotSupportedException();
+}

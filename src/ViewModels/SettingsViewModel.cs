@@ -39,9 +39,10 @@ public sealed class SettingsViewModel : ReactiveObject
 
     public SettingsViewModel(ISettingsService settings, SshKeyService keys, ISharedCredentialStore credentials, ISessionRepository sessions,
         QuickCommandStore quickCommands, IKnownHostStore knownHosts, IAuditLogService audit, XServerSettingsPageViewModel xServer,
-        AboutViewModel about)
+        AboutViewModel about, SyncViewModel sync)
     {
         About = about;
+        Sync = sync;
         XServer = xServer;
         Settings = settings.Settings;
         _knownHosts = knownHosts;
@@ -79,6 +80,7 @@ public sealed class SettingsViewModel : ReactiveObject
     public QuickCommandEditorViewModel Snippets { get; }
     public XServerSettingsPageViewModel XServer { get; }
     public AboutViewModel About { get; }
+    public SyncViewModel Sync { get; }
     public TerminalBehaviorSettings TerminalBehavior => Settings.TerminalBehavior;
 
     public IReadOnlyList<string> AvailableTerminalTypes =>

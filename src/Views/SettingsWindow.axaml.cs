@@ -29,6 +29,7 @@ public partial class SettingsWindow : Window
         new("SetSecurity_Title", _ => new SecurityAuditPage()),
         new("Settings_QuickCommands", _ => new ThemeVariantScope { RequestedThemeVariant = ThemeVariant.Light, Child = new SettingsQuickCommandsPage() }),
         new("XServer_PanelTitle", vm => new XServerSettingsPage { DataContext = vm.XServer }),
+        new("SetSync_Title", _ => new SyncPage()),
         new("SetAbout_Title", vm => new AboutPage { DataContext = vm.About })
     ];
 

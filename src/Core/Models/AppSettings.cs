@@ -147,6 +147,9 @@ public sealed class AppSettings : ReactiveObject
     public bool AlertWebhookEnabled { get; set => this.RaiseAndSetIfChanged(ref field, value); }
     public string AlertWebhookUrl { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "";
 
+    /// <summary>The gist API that settings sync talks to.</summary>
+    public string GistApiBaseUrl { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "https://api.github.com";
+
     /// <summary>The update feed's manifest; its version folders sit beside it.</summary>
     public string UpdateFeedUrl { get; set => this.RaiseAndSetIfChanged(ref field, value); } = "https://github.com/example-owner/VelaShell/releases/latest/download/manifest.json";
 
