@@ -1,3 +1,4 @@
+using VelaShell.Core.Models;
 using System.Collections.ObjectModel;
 using Avalonia.Layout;
 using ReactiveUI;
@@ -48,6 +49,11 @@ public sealed class DockWorkspace : ReactiveObject
         _settings = settings;
         _activePane = new DockPane();
         Root = _activePane;
+        settings.Settings.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName is nameof(AppSettings.MultiRowTabs) or nameof(AppSettings.TabBarMode))
+                OnChanged();
+        };
     }
 
     /// <summary>Raised after every change of the layout, the tabs or the selection.</summary>
@@ -57,6 +63,7 @@ public sealed class DockWorkspace : ReactiveObject
     public DockPane? MaximizedPane => _maximizedPane;
     public DockTabsPosition TabsPosition => _tabsPosition;
     public bool MultiRowTabs => _settings.Settings.MultiRowTabs;
+    public AppTabBarMode TabBarMode => _settings.Settings.TabBarMode;
     public DockTabViewModel? ActiveDocument => _activePane.Selected;
 
     public IEnumerable<DockPane> Panes => PanesOf(Root);
@@ -141,7 +148,6 @@ public sealed class DockWorkspace : ReactiveObject
     public void ToggleMultiRowTabs()
     {
         _settings.Settings.MultiRowTabs = !_settings.Settings.MultiRowTabs;
-        OnChanged();
     }
 
     public DockPane? PaneOf(DockTabViewModel document) => Panes.FirstOrDefault(p => p.Documents.Contains(document));

@@ -128,6 +128,14 @@ public class SettingsWindowTests
         radios.Single(r => (string?)r.Content == "紫色渐变").IsChecked = true;
         Assert.Equal(AppThemeMode.Purple, ViewModel(settings).Settings.ThemeMode);
         Assert.Equal(Color.Parse("#1B1D23"), Resource("VelaBgPrimary"));
+
+        var window = (MainWindow)settings.Owner!;
+        var tab = new VelaShell.Docking.PluginWorkspaceDocument { Title = "styled" };
+        window.ViewModel().Workspace.Open(tab);
+        radios.Single(r => (string?)r.Content == "经典模式").IsChecked = true;
+        Assert.Equal(default, Loopback.TabOf(window, tab).FindControl<Border>("TabRoot")!.CornerRadius);
+        radios.Single(r => (string?)r.Content == "卡片模式").IsChecked = true;
+        Assert.Equal(new CornerRadius(6, 6, 0, 0), Loopback.TabOf(window, tab).FindControl<Border>("TabRoot")!.CornerRadius);
         settings.Close();
     }
 }
