@@ -69,6 +69,8 @@ public sealed class DualSftpDocumentViewModel : SftpDocumentBase
 
     public override void OnClosed()
     {
+        LeftBrowser.Detach();
+        RightBrowser.Detach();
         LeftBrowser.Remote.Client.Dispose();
         RightBrowser.Remote.Client.Dispose();
         _ = Left.DisconnectAsync(Left.SessionId, CancellationToken.None);

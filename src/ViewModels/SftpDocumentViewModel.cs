@@ -199,6 +199,8 @@ public sealed class SftpDocumentViewModel : SftpDocumentBase
 
     public override void OnClosed()
     {
+        LocalPane.Detach();
+        RemotePane.Detach();
         _watchers.ForEach(w => w.Dispose());
         RemotePane.Remote.Client.Dispose();
         if (_ownsSession)
