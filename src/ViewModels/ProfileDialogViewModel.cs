@@ -7,7 +7,7 @@ using VelaShell.Core.Resources;
 namespace VelaShell.ViewModels;
 
 /// <summary>The new and edit session dialog: one session's name, group, address, credential and jump host.</summary>
-public sealed class ProfileDialogViewModel : ReactiveObject
+public sealed class ProfileDialogViewModel : LoginFieldsViewModel
 {
     private readonly SessionProfile _profile;
     private readonly ISessionRepository _repository;
@@ -52,22 +52,6 @@ public sealed class ProfileDialogViewModel : ReactiveObject
     } = null!;
     public bool IsInline => SelectedCredentialSource.Reference is null;
 
-    /// <summary>0 password, 1 key file, 2 agent.</summary>
-    public int AuthMethodIndex
-    {
-        get;
-        set
-        {
-            this.RaiseAndSetIfChanged(ref field, Math.Max(0, value));
-            this.RaisePropertyChanged(nameof(IsPasswordAuth));
-            this.RaisePropertyChanged(nameof(IsKeyAuth));
-        }
-    }
-    public bool IsPasswordAuth => AuthMethodIndex == 0;
-    public bool IsKeyAuth => AuthMethodIndex == 1;
-    public string? Password { get; set => this.RaiseAndSetIfChanged(ref field, value); }
-    public string? PrivateKeyPath { get; set => this.RaiseAndSetIfChanged(ref field, value); }
-    public string? PrivateKeyPassphrase { get; set => this.RaiseAndSetIfChanged(ref field, value); }
 
     public IReadOnlyList<GroupOption> JumpHostOptions { get; }
     public GroupOption? SelectedJumpHost { get; set => this.RaiseAndSetIfChanged(ref field, value); }

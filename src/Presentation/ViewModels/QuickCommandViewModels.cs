@@ -17,7 +17,7 @@ public sealed class QuickCommandViewModel(QuickCommand command, bool isBuiltIn, 
     public string Description => Command.Description;
     public string CommandText => Command.CommandText;
     public bool IsDefault => isBuiltIn;
-    public string Preview => CommandText.Split('\n')[0];
+    public string Preview => CommandText.Length == 1 && char.IsControl(CommandText[0]) ? "^" + (char)(CommandText[0] + 64) : CommandText.Split('\n')[0];
     public bool HasMoreLines => CommandText.TrimEnd('\n').Contains('\n');
     public string MoreLinesText => Strings.Format("QuickCmd_MoreLines", CommandText.TrimEnd('\n').Split('\n').Length - 1);
 
