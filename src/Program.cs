@@ -11,15 +11,13 @@ internal static class Program
         BuildAvaloniaApp().StartWithClassicDesktopLifetime(args);
 
     /// <summary>Settings → Appearance → hardware acceleration takes effect here, at the next start.</summary>
-    public static AppBuilder BuildAvaloniaApp() =>
-        AppBuilder.Configure<App>()
-            .UsePlatformDetect()
-            .With(JsonSettingsService.Load(AppPaths.SettingsFile).Settings.HardwareAcceleration
-                ? new X11PlatformOptions()
-                : new X11PlatformOptions { RenderingMode = [X11RenderingMode.Software] })
-            .With(JsonSettingsService.Load(AppPaths.SettingsFile).Settings.HardwareAcceleration
-                ? new Win32PlatformOptions()
-                : new Win32PlatformOptions { RenderingMode = [Win32RenderingMode.Software] })
-            .LogToTrace()
-            .UseReactiveUI(_ => { });
+    public static AppBuilder BuildAvaloniaApp()
+    {
+        var builder = AppBuilder.Configure<App>().UsePlatformDetect();
+        if (!JsonSettingsService.Load(AppPaths.SettingsFile).Settings.HardwareAcceleration)
+            builder = builder
+                .With(new X11PlatformOptions { RenderingMode = [X11RenderingMode.Software] })
+                .With(new Win32PlatformOptions { RenderingMode = [Win32RenderingMode.Software] });
+        return builder.LogToTrace().UseReactiveUI(_ => { });
+    }
 }
