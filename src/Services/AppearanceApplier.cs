@@ -21,10 +21,17 @@ public static class AppearanceApplier
         ["VelaAccent"] = "#7C3AED", ["VelaAccentDim"] = "#EDE9FE", ["VelaAccentText"] = "#6D28D9"
     };
 
+    private static readonly string[] Applied = [nameof(AppSettings.ThemeMode), nameof(AppSettings.SurfaceMode), nameof(AppSettings.AccentColor),
+        nameof(AppSettings.UiFontFamily), nameof(AppSettings.UiFontSize)];
+
     public static void Attach(Application app, AppSettings settings)
     {
         Apply(app, settings);
-        settings.PropertyChanged += (_, _) => Apply(app, settings);
+        settings.PropertyChanged += (_, e) =>
+        {
+            if (e.PropertyName is null || Applied.Contains(e.PropertyName))
+                Apply(app, settings);
+        };
     }
 
     private static void Apply(Application app, AppSettings settings)

@@ -33,7 +33,14 @@ public partial class MainWindow : Window
         Closed += (_, _) => settings.PropertyChanged -= OnSettingsChanged;
     }
 
-    private void OnSettingsChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e) => ApplyAppearance((AppSettings)sender!);
+    private static readonly string[] Shown = [nameof(AppSettings.WindowOpacity), nameof(AppSettings.BackgroundImagePath), nameof(AppSettings.BackgroundImageOpacity),
+        nameof(AppSettings.ContentBackgroundOpacity), nameof(AppSettings.SidebarPosition), nameof(AppSettings.ThemeMode)];
+
+    private void OnSettingsChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName is null || Shown.Contains(e.PropertyName))
+            ApplyAppearance((AppSettings)sender!);
+    }
 
     private MainWindowViewModel? ViewModel => DataContext as MainWindowViewModel;
 
