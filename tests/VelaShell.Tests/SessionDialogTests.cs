@@ -44,11 +44,19 @@ public class SessionDialogTests
     }
 
     [AvaloniaFact]
-    public void Sessions_share_a_typed_group_and_a_deleted_shared_credential_stays_referenced()
+    public void A_session_without_a_host_is_refused_sessions_share_a_typed_group_and_a_deleted_shared_credential_stays_referenced()
     {
         var window = Loopback.MainWindow();
         var repository = Loopback.Service<ISessionRepository>();
-        var first = Edit(window, null, vm => (vm.Host, vm.Username, vm.GroupName) = ("10.0.0.1", "a", "lab"));
+        var saving = window.EditSessionAsync(null);
+        var (dialog, empty) = Loopback.Dialog<ProfileDialogViewModel>(window);
+        Loopback.Press(dialog, primary: true);
+        var (again, refused) = Loopback.Dialog<ProfileDialogViewModel>(window);
+        Assert.Same(empty, refused);
+        Assert.Equal(VelaShell.Core.Resources.Strings.Get("Profile_ErrorHost"), refused.Error);
+        (refused.Host, refused.Username, refused.GroupName) = ("10.0.0.1", "a", "lab");
+        Loopback.Press(again, primary: true);
+        var first = Loopback.Await(saving)!;
         var second = Edit(window, null, vm =>
         {
             Assert.Contains(vm.Groups, g => g.Name == "lab");
