@@ -119,10 +119,7 @@ public sealed class MainWindowViewModel : ReactiveObject
                 throw;
             }
         });
-        document.Connected += (connecting, opened) => Workspace.Replace(connecting, opened);
-        Workspace.Open(document);
-        document.Start();
-        return document;
+        return Open(document);
     }
 
     /// <summary>A dual SFTP tab over two sessions, or one session twice, each side on a connection of its own.</summary>
@@ -157,20 +154,23 @@ public sealed class MainWindowViewModel : ReactiveObject
                 throw;
             }
         });
-        document.Connected += (connecting, opened) => Workspace.Replace(connecting, opened);
-        Workspace.Open(document);
-        document.Start();
-        return document;
+        return Open(document);
     }
 
     /// <summary>An SFTP tab over a terminal's connection, opened beside it.</summary>
     private void OpenSftp(SshSession session)
     {
-        var document = new ConnectingDocument("SFTP · " + session.Profile.DisplayName, session.Profile.Target,
-            (_, cancellationToken) => CreateSftpAsync(session, ownsSession: false, cancellationToken));
+        Open(new ConnectingDocument("SFTP · " + session.Profile.DisplayName, session.Profile.Target,
+            (_, cancellationToken) => CreateSftpAsync(session, ownsSession: false, cancellationToken)));
+    }
+
+    /// <summary>Puts a connecting tab in the workspace and starts it; once connected, the tab it yields takes its place.</summary>
+    private ConnectingDocument Open(ConnectingDocument document)
+    {
         document.Connected += (connecting, opened) => Workspace.Replace(connecting, opened);
         Workspace.Open(document);
         document.Start();
+        return document;
     }
 
     private async Task<DockTabViewModel> CreateSftpAsync(SshSession session, bool ownsSession, CancellationToken cancellationToken)
