@@ -76,7 +76,6 @@ public sealed class FileTransferViewModel : ReactiveObject
     private readonly StatusBarViewModel _statusBar;
     private readonly ToastHostViewModel _toasts;
     private readonly NotificationPanelViewModel _notifications;
-    private readonly object _gate = new();
 
     public FileTransferViewModel(ISettingsService settings, StatusBarViewModel statusBar, ToastHostViewModel toasts, NotificationPanelViewModel notifications)
     {
@@ -140,18 +139,15 @@ public sealed class FileTransferViewModel : ReactiveObject
         Pump();
     }
 
-    /// <summary>Starts waiting transfers while fewer than the allowed number run.</summary>
+    /// <summary>Starts waiting transfers while fewer than the allowed number run; on the UI thread, which owns the queue.</summary>
     private void Pump()
     {
-        lock (_gate)
+        foreach (var item in Transfers.Where(t => t.State == TransferState.Waiting).ToList())
         {
-            foreach (var item in Transfers.Where(t => t.State == TransferState.Waiting).ToList())
-            {
-                if (Transfers.Count(t => t.State == TransferState.Running) >= Math.Max(1, _settings.MaxConcurrentTransfers))
-                    break;
-                item.State = TransferState.Running;
-                _ = Task.Run(() => RunAsync(item));
-            }
+            if (Transfers.Count(t => t.State == TransferState.Running) >= Math.Max(1, _settings.MaxConcurrentTransfers))
+                break;
+            item.State = TransferState.Running;
+            _ = Task.Run(() => RunAsync(item));
         }
     }
 
@@ -192,9 +188,9 @@ public sealed class FileTransferViewModel : ReactiveObject
                 Changed();
                 Notify(item);
                 Finished?.Invoke(item);
+                Pump();
             });
             item.Ended.TrySetResult();
-            Pump();
         }
     }
 
