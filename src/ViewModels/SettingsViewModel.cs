@@ -119,7 +119,7 @@ public sealed class SettingsViewModel : ReactiveObject
 
     public IReadOnlyList<string> SchemeSwatches => [.. Settings.AnsiNormalColors, .. Settings.AnsiBrightColors];
 
-    public IReadOnlyList<KnownHost> KnownHosts => _knownHosts.GetAll();
+    public IReadOnlyList<KnownHost> KnownHosts { get; private set; } = [];
     public bool HasKnownHosts => KnownHosts.Count > 0;
 
     /// <summary>Hides the addresses of the known hosts on the Security page; nothing else changes.</summary>
@@ -133,6 +133,7 @@ public sealed class SettingsViewModel : ReactiveObject
     /// <summary>Reads the stores that change outside the settings window again, as it opens.</summary>
     public void Reload()
     {
+        KnownHosts = _knownHosts.GetAll();
         this.RaisePropertyChanged(nameof(KnownHosts));
         this.RaisePropertyChanged(nameof(HasKnownHosts));
     }

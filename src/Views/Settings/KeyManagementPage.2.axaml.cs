@@ -1,8 +1,8 @@
 using Avalonia.Controls;
 using Avalonia.Input.Platform;
-using Avalonia.Platform.Storage;
 using VelaShell.Core.Resources;
 using VelaShell.Core.Ssh;
+using VelaShell.Services;
 using VelaShell.ViewModels;
 
 namespace VelaShell.Views.Settings;
@@ -15,8 +15,7 @@ public partial class KeyManagementPage
     {
         if (Keys is not { } keys || TopLevel.GetTopLevel(this) is not Window owner)
             return;
-        var files = await owner.StorageProvider.OpenFilePickerAsync(new FilePickerOpenOptions { Title = Strings.Get("SetKeys_Import"), AllowMultiple = false });
-        if (files.Count == 0 || files[0].TryGetLocalPath() is not { } path)
+        if (await FilePickerHelper.OpenFileAsync(owner, Strings.Get("SetKeys_Import")) is not { } path)
             return;
         await ImportAsync(owner, keys, path);
     }
