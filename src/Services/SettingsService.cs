@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Text.Json;
+using VelaShell.Core.Data;
 using VelaShell.Core.Models;
 
 namespace VelaShell.Services;
@@ -29,19 +30,7 @@ public sealed class JsonSettingsService : ISettingsService
 
     public static JsonSettingsService Load(string path)
     {
-        AppSettings? settings = null;
-        if (File.Exists(path))
-        {
-            try
-            {
-                settings = JsonSerializer.Deserialize<AppSettings>(File.ReadAllText(path), Options);
-            }
-            catch (JsonException ex)
-            {
-                FireAndForget.Log(nameof(JsonSettingsService), ex);
-            }
-        }
-        return new JsonSettingsService(path, settings ?? new AppSettings());
+        return new JsonSettingsService(path, JsonFile.Read<AppSettings>(path, nameof(JsonSettingsService), Options) ?? new AppSettings());
     }
 
     public void Save()

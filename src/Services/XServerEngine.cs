@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Text.Json;
 using ReactiveUI;
+using VelaShell.Core.Data;
 
 namespace VelaShell.Services;
 
@@ -36,15 +37,7 @@ public sealed class XServerEngine
     public XServerEngine(string path)
     {
         _path = path;
-        try
-        {
-            Config = File.Exists(path) ? JsonSerializer.Deserialize<XServerConfig>(File.ReadAllText(path)) ?? new() : new();
-        }
-        catch (JsonException ex)
-        {
-            FireAndForget.Log(nameof(XServerEngine), ex);
-            Config = new();
-        }
+        Config = JsonFile.Read<XServerConfig>(path, nameof(XServerEngine)) ?? new();
         Config.PropertyChanged += (_, _) => Save();
     }
 

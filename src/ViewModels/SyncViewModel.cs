@@ -283,19 +283,7 @@ public sealed class SyncViewModel : ReactiveObject
             this.RaisePropertyChanged(name);
     }
 
-    private T? Read<T>(string name) where T : class
-    {
-        try
-        {
-            var path = Path.Combine(_directory, name);
-            return File.Exists(path) ? JsonSerializer.Deserialize<T>(File.ReadAllText(path)) : null;
-        }
-        catch (JsonException ex)
-        {
-            FireAndForget.Log(nameof(SyncViewModel), ex);
-            return null;
-        }
-    }
+    private T? Read<T>(string name) where T : class => JsonFile.Read<T>(Path.Combine(_directory, name), nameof(SyncViewModel));
 
     private void Write<T>(string name, T value, bool secret)
     {

@@ -1,4 +1,5 @@
 using System.Text.Json;
+using VelaShell.Core.Data;
 using VelaShell.Services;
 
 namespace VelaShell.Core.Commands;
@@ -41,18 +42,7 @@ public sealed class QuickCommandStore(string path)
 
     public event EventHandler? Changed;
 
-    public QuickCommandLibrary Load()
-    {
-        try
-        {
-            return File.Exists(path) ? JsonSerializer.Deserialize<QuickCommandLibrary>(File.ReadAllText(path)) ?? new() : new();
-        }
-        catch (JsonException ex)
-        {
-            FireAndForget.Log(nameof(QuickCommandStore), ex);
-            return new();
-        }
-    }
+    public QuickCommandLibrary Load() => JsonFile.Read<QuickCommandLibrary>(path, nameof(QuickCommandStore)) ?? new();
 
     public void Save(QuickCommandLibrary library)
     {
