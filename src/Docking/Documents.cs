@@ -91,7 +91,7 @@ public sealed class ConnectingDocument : DockTabViewModel
         StatusDetail = "";
         try
         {
-            var document = await _connect(new Progress<string>(step => StatusDetail = step), cts.Token);
+            var document = await _connect(new Progress<string>(step => { if (_isConnecting) StatusDetail = step; }), cts.Token);
             SetConnecting(false);
             Connected?.Invoke(this, document);
             return;

@@ -48,10 +48,15 @@ public sealed class SharedCredentialsViewModel : ReactiveObject
     public bool IsEmpty => Rows.Count == 0;
     public string? StatusMessage { get; set => this.RaiseAndSetIfChanged(ref field, value); }
 
-    /// <summary>Saves a new or edited credential; a changed one asks before its next use.</summary>
+    /// <summary>The credential as the store holds it now.</summary>
+    public SharedCredential? Find(Guid id) => _store.Find(id);
+
+    /// <summary>Saves a new or edited credential over what the store holds now; a changed one asks before its next use.</summary>
     public void Save(SharedCredential credential)
     {
-        credential.NeedsConfirmation = _store.Find(credential.Id) is { } before
+        var before = _store.Find(credential.Id);
+        credential.LastUsedBy = before?.LastUsedBy;
+        credential.NeedsConfirmation = before is not null
             && (before.Username, before.Password, before.PrivateKeyPath, before.PrivateKeyPassphrase)
             != (credential.Username, credential.Password, credential.PrivateKeyPath, credential.PrivateKeyPassphrase);
         _store.Save(credential);

@@ -36,6 +36,8 @@ public class HostKeyAndAuthTests
         Assert.False(prompt.IsKeyChanged);
         Assert.StartsWith("SHA256:", prompt.Fingerprint);
         Assert.Contains("[SHA256]", prompt.RandomArt);
+        var answerAt = DateTime.UtcNow + SshConnector.Timeout + TimeSpan.FromSeconds(1);
+        Loopback.WaitUntil(() => DateTime.UtcNow > answerAt, seconds: 30);
         ((ICommand)prompt.TrustPermanentlyCommand).Execute(null);
         Loopback.WaitUntil(() => !window.ViewModel().Workspace.Documents.Contains(connecting));
         var trusted = knownHosts.Find(Loopback.Host, Loopback.Port)!;
@@ -50,6 +52,7 @@ public class HostKeyAndAuthTests
         Assert.Equal("SHA256:an-older-key", prompt.KnownFingerprint);
         ((ICommand)prompt.CancelCommand).Execute(null);
         Loopback.WaitUntil(() => connecting.HasError);
+        Assert.Equal(Core.Resources.Strings.Get("HostKey_NotVerified"), connecting.StatusDetail);
 
         settings.BlockOnHostKeyChange = true;
         connecting = window.ViewModel().Connect(Loopback.Profile());

@@ -127,6 +127,10 @@ public class KeysAndCredentialsTests
         var connecting = window.ViewModel().Connect(second);
         Loopback.Press(Loopback.Message(window, Strings.Format("SharedPrompt_CrossConsumer", "team", 2)), primary: true);
         Loopback.WaitUntil(() => !window.ViewModel().Workspace.Documents.Contains(connecting));
+        Loopback.Click(settings.Page!, "SetCred_Edit", credentials.Rows.Single(r => r.Name == "team"));
+        var edit = Loopback.Message(settings, Strings.Get("SetCred_Edit"));
+        Loopback.Press(edit, primary: true);
+        Assert.Equal(second.Id, Loopback.Service<ISharedCredentialStore>().Find(row.Credential.Id)!.LastUsedBy);
 
         var changed = Loopback.Service<ISharedCredentialStore>().Find(row.Credential.Id)!;
         changed.Password = "wrong";
@@ -145,6 +149,10 @@ public class KeysAndCredentialsTests
         Loopback.Click(settings.Page!, "SetCred_Delete", credentials.Rows.Single(r => r.Name == "team"));
         Loopback.Press(Loopback.Message(settings, Strings.Format("SetCred_DeleteConfirm", "team", 2)), primary: true);
         Assert.DoesNotContain(credentials.Rows, r => r.Name == "team");
+        connecting = window.ViewModel().Connect(first);
+        Loopback.WaitUntil(() => connecting.HasError);
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(Strings.Get("Profile_CredSourceMissing"), connecting.StatusDetail);
         repository.Delete([first.Id, second.Id]);
         settings.Close();
     }

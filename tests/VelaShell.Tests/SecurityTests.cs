@@ -64,6 +64,7 @@ public class SecurityTests
         File.AppendAllText(AppPaths.FileIn("audit.log"), System.Text.Json.JsonSerializer.Serialize(old) + Environment.NewLine);
         var log = new AuditLogViewModel(Loopback.Service<IAuditLogService>(), Loopback.Service<ISessionRepository>()) { OnlyProblems = true };
         Loopback.Await(log.LoadAsync());
+        Assert.Contains(log.Rows, r => r.ActionText == "Login refused" && r.SessionDisplay == "loopback");
         Assert.Contains(log.Rows, r => r.ActionText == "Connect failed" && r.SessionDisplay == "loopback");
         Assert.Contains(log.Rows, r => r.ActionText == "Changed key blocked" && r.DetailText.Contains("SHA256:before"));
         Assert.DoesNotContain(log.Rows, r => r.ActionText == "Ancient" || !r.IsProblem);

@@ -61,6 +61,8 @@ public interface IHostKeyPrompt
 /// <summary>Decides whether a server's key is trusted, from the known-hosts store, the settings and the user.</summary>
 public sealed class HostKeyVerifier(IKnownHostStore knownHosts, ISettingsService settings, IHostKeyPrompt prompt, IAuditLogService audit)
 {
+    public bool IsKnown(HostKeyInfo key) => knownHosts.Find(key.Host, key.Port)?.Fingerprint == key.Fingerprint;
+
     public async Task<bool> VerifyAsync(HostKeyInfo key)
     {
         var known = knownHosts.Find(key.Host, key.Port);

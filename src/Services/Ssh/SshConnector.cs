@@ -77,24 +77,18 @@ public sealed class SshConnector(
             var (login, answer) = HasSecret(profile) ? (profile, null) : await AskLoginAsync(profile, null);
             while (true)
             {
-                var client = new SshClient(await CreateConnectionInfoAsync(login, host, port, useProxy, cancellationToken));
-                client.HostKeyReceived += (_, e) =>
-                    e.CanTrust = verifier.VerifyAsync(new HostKeyInfo(profile.Host, profile.Port, e.HostKeyName, e.HostKey)).GetAwaiter().GetResult();
+                var info = await CreateConnectionInfoAsync(login, host, port, useProxy, cancellationToken);
+                SshClient client;
                 try
                 {
-                    await client.ConnectAsync(cancellationToken);
+                    client = await ConnectCheckedAsync(() => new SshClient(info), profile.Host, profile.Port, cancellationToken);
                 }
                 catch (SshAuthenticationException ex)
                 {
-                    client.Dispose();
                     MarkSharedCredential(login, profile.Id, failed: true);
+                    audit.Record("Connection", "Login refused", profile, $"{profile.Target}: {ex.Message}", isProblem: true);
                     (login, answer) = await AskLoginAsync(profile, ex.Message);
                     continue;
-                }
-                catch
-                {
-                    client.Dispose();
-                    throw;
                 }
                 if (answer is not null)
                     Remember(profile, login, answer);
@@ -113,18 +107,44 @@ public sealed class SshConnector(
     /// <summary>An SFTP channel on a connected session's login; the server's key is checked as at connect.</summary>
     public async Task<SftpClient> OpenSftpAsync(SshSession session, CancellationToken cancellationToken)
     {
-        var sftp = new SftpClient(session.Client.ConnectionInfo);
-        sftp.HostKeyReceived += (_, e) => e.CanTrust = verifier
-            .VerifyAsync(new HostKeyInfo(session.Profile.Host, session.Profile.Port, e.HostKeyName, e.HostKey)).GetAwaiter().GetResult();
-        try
+        return await ConnectCheckedAsync(() => new SftpClient(session.Client.ConnectionInfo), session.Profile.Host, session.Profile.Port,
+            cancellationToken);
+    }
+
+    /// <summary>
+    /// Connects a client; a host key not on record fails that try, is decided by the verifier while no connection waits,
+    /// and once trusted the client connects again accepting that key.
+    /// </summary>
+    private async Task<T> ConnectCheckedAsync<T>(Func<T> create, string host, int port, CancellationToken cancellationToken) where T : BaseClient
+    {
+        string? trusted = null;
+        while (true)
         {
-            await sftp.ConnectAsync(cancellationToken);
-            return sftp;
-        }
-        catch
-        {
-            sftp.Dispose();
-            throw;
+            HostKeyInfo? unknown = null;
+            var client = create();
+            client.HostKeyReceived += (_, e) =>
+            {
+                var key = new HostKeyInfo(host, port, e.HostKeyName, e.HostKey);
+                e.CanTrust = key.Fingerprint == trusted || verifier.IsKnown(key);
+                unknown = e.CanTrust ? null : key;
+            };
+            try
+            {
+                await client.ConnectAsync(cancellationToken);
+                return client;
+            }
+            catch (SshConnectionException) when (unknown is { } key && trusted is null)
+            {
+                client.Dispose();
+                if (!await verifier.VerifyAsync(key))
+                    throw new SshConnectionException(Strings.Get("HostKey_NotVerified"));
+                trusted = key.Fingerprint;
+            }
+            catch
+            {
+                client.Dispose();
+                throw;
+            }
         }
     }
 

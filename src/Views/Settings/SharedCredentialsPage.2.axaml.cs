@@ -14,7 +14,7 @@ public partial class SharedCredentialsPage
     {
         if (Credentials is not { } credentials || TopLevel.GetTopLevel(this) is not Window owner)
             return;
-        var credential = row?.Credential ?? new SharedCredential();
+        var credential = (row is null ? null : credentials.Find(row.Credential.Id)) ?? row?.Credential ?? new SharedCredential();
         var name = new TextBox { Name = "CredentialName", Text = credential.Name, PlaceholderText = Strings.Get("Name") };
         var username = new TextBox { Name = "CredentialUsername", Text = credential.Username, PlaceholderText = Strings.Get("Username") };
         var kind = new ComboBox { Name = "CredentialKind", HorizontalAlignment = Avalonia.Layout.HorizontalAlignment.Stretch,
@@ -32,7 +32,7 @@ public partial class SharedCredentialsPage
         var isKey = kind.SelectedIndex == 1;
         credentials.Save(new SharedCredential
         {
-            Id = credential.Id, Name = name.Text.Trim(), Username = username.Text?.Trim() ?? "", LastUsedBy = credential.LastUsedBy,
+            Id = credential.Id, Name = name.Text.Trim(), Username = username.Text?.Trim() ?? "",
             Password = isKey ? null : password.Text, PrivateKeyPath = isKey ? keyFile.Text : null, PrivateKeyPassphrase = isKey ? passphrase.Text : null
         });
     }
