@@ -131,6 +131,11 @@ public sealed class SyncViewModel : ReactiveObject
     /// <summary>The chosen scopes, sealed, and a manifest of who wrote them and their digests.</summary>
     private async Task PushAsync()
     {
+        if (GistId.Length > 0)
+        {
+            var held = await Client().ReadAsync(GistId);
+            Open(held, Scopes.Where(s => held.ContainsKey(s + ".enc")));
+        }
         var plain = new Dictionary<string, string>();
         if (ScopeAppSettings)
             plain["settings"] = JsonSerializer.Serialize(_settings, Json);
@@ -166,15 +171,7 @@ public sealed class SyncViewModel : ReactiveObject
     /// <summary>Decrypts every scope first, then merges them into the local stores.</summary>
     private int Apply(IReadOnlyDictionary<string, string> files, IReadOnlyList<string> scopes)
     {
-        string[] plain;
-        try
-        {
-            plain = scopes.Select(s => PassphraseCrypto.Decrypt(files[s + ".enc"], Key)).ToArray();
-        }
-        catch (CryptographicException)
-        {
-            throw new InvalidOperationException(Strings.Get("Sync_WrongPassphrase"));
-        }
+        var plain = Open(files, scopes);
         for (var i = 0; i < scopes.Count; i++)
         {
             switch (scopes[i])
@@ -197,6 +194,19 @@ public sealed class SyncViewModel : ReactiveObject
             }
         }
         return scopes.Count;
+    }
+
+    /// <summary>The scopes decrypted with the saved passphrase; refused when it does not open them.</summary>
+    private string[] Open(IReadOnlyDictionary<string, string> files, IEnumerable<string> scopes)
+    {
+        try
+        {
+            return scopes.Select(s => PassphraseCrypto.Decrypt(files[s + ".enc"], Key)).ToArray();
+        }
+        catch (CryptographicException)
+        {
+            throw new InvalidOperationException(Strings.Get("Sync_WrongPassphrase"));
+        }
     }
 
     /// <summary>Every setting of the pulled copy into the live settings, so the program follows at once.</summary>

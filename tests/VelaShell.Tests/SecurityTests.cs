@@ -7,6 +7,7 @@ using Avalonia.VisualTree;
 using ReactiveUI.Primitives;
 using VelaShell.Core.Data;
 using VelaShell.Core.Models;
+using VelaShell.Core.Recording;
 using VelaShell.Core.Resources;
 using VelaShell.Services;
 using VelaShell.Services.Ssh;
@@ -90,6 +91,7 @@ public class SecurityTests
         {
             Settings.AutoRecordSessions = false;
         }
+        File.AppendAllText(Loopback.Service<ISessionRecordingStore>().List()[0].Path, "[9.5, \"o\", \"cut off");
         var settings = window.OpenSettings("SetSecurity_Title");
         Dispatcher.UIThread.RunJobs();
         Loopback.Click(settings.Page!, "SetSecurity_OpenPlayer");

@@ -91,6 +91,10 @@ public class SyncTests
         Run(second, second.PullCommand);
         Assert.Equal(Strings.Get("Sync_WrongPassphrase"), second.LastError);
         Assert.Empty(secondSessions.GetAll());
+        Run(second, second.PushCommand);
+        Assert.Equal(Strings.Get("Sync_WrongPassphrase"), second.LastError);
+        Run(first, first.PullCommand);
+        Assert.Null(first.LastError);
 
         Loopback.Service<ISettingsService>().Settings.GistApiBaseUrl = $"http://127.0.0.1:{HostKeyAndAuthTests.FreePort()}";
         Run(first, first.SyncNowCommand);

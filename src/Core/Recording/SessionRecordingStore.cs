@@ -44,12 +44,24 @@ public sealed class AsciicastRecordingStore(string directory) : ISessionRecordin
         !Directory.Exists(directory) ? [] :
         Directory.GetFiles(directory, "*.cast").OrderDescending().Select(Describe).OfType<RecordingInfo>().ToList();
 
-    public IReadOnlyList<(double Time, string Output)> Read(RecordingInfo recording) =>
-        File.ReadLines(recording.Path).Skip(1).Select(line =>
+    /// <summary>The frames up to the last whole line; a line cut off when the recording stopped mid-write ends it.</summary>
+    public IReadOnlyList<(double Time, string Output)> Read(RecordingInfo recording)
+    {
+        var frames = new List<(double Time, string Output)>();
+        foreach (var line in File.ReadLines(recording.Path).Skip(1))
         {
-            using var frame = JsonDocument.Parse(line);
-            return (frame.RootElement[0].GetDouble(), frame.RootElement[2].GetString() ?? "");
-        }).ToList();
+            try
+            {
+                using var frame = JsonDocument.Parse(line);
+                frames.Add((frame.RootElement[0].GetDouble(), frame.RootElement[2].GetString() ?? ""));
+            }
+            catch (JsonException)
+            {
+                break;
+            }
+        }
+        return frames;
+    }
 
     private static RecordingInfo? Describe(string path)
     {
