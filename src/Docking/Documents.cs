@@ -34,6 +34,14 @@ public abstract class SftpDocumentBase : DockTabViewModel
 
     public SshSession Session { get; }
     public string ToolTip => TitleToolTip;
+
+    /// <summary>Asks, from this tab's view, what to do with a file that exists at a transfer's target.</summary>
+    public Func<string, Task<FileExistsAction>>? AskConflict { get; set; }
+
+    /// <summary>Raised when the tab closes, for the windows it opened.</summary>
+    public event Action? Closed;
+
+    public override void OnClosed() => Closed?.Invoke();
 }
 
 /// <summary>A plugin's workspace tab.</summary>

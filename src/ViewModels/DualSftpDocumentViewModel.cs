@@ -61,14 +61,14 @@ public sealed class DualSftpDocumentViewModel : SftpDocumentBase
             StatusText = Strings.Get("DualSftp_NoStreamedUploads");
             return;
         }
-        var entries = from.SelectedEntries.ToList();
-        await Task.WhenAll(entries.Select(e => _transfers.EnqueueAsync(from.Files, e, to.Files, to.CurrentPath)));
-        StatusText = Strings.Format("DualSftp_Copied", entries.Count, to.CurrentPath);
+        var copied = await Task.WhenAll(from.SelectedEntries.ToList().Select(e => _transfers.EnqueueAsync(from.Files, e, to.Files, to.CurrentPath, askConflict: AskConflict)));
+        StatusText = Strings.Format("DualSftp_Copied", copied.Sum(), to.CurrentPath);
         await to.NavigateAsync(to.CurrentPath);
     }
 
     public override void OnClosed()
     {
+        base.OnClosed();
         LeftBrowser.Detach();
         RightBrowser.Detach();
         LeftBrowser.Remote.Client.Dispose();

@@ -27,6 +27,7 @@ public sealed class TransferItemViewModel(FileEntry source, IFileSystem from, IF
     internal CancellationTokenSource Cancel = new();
     internal readonly TaskCompletionSource Ended = new(TaskCreationOptions.RunContinuationsAsynchronously);
     internal bool ConflictResolved;
+    internal Func<string, Task<FileExistsAction>>? AskConflict;
     internal int Attempts;
 
     public Guid Id { get; } = Guid.NewGuid();
@@ -87,9 +88,6 @@ public sealed class FileTransferViewModel : ReactiveObject
         RetryCommand = ReactiveCommand.Create<Guid>(id => { if (Transfers.FirstOrDefault(t => t.Id == id) is { CanRetry: true } item) Start(item); });
     }
 
-    /// <summary>Asks what to do with a file that exists at the target, when the Transfer page says to ask.</summary>
-    public Func<string, Task<FileExistsAction>>? AskConflict { get; set; }
-
     /// <summary>Raised on the UI thread when a transfer ends, done or not.</summary>
     public event Action<TransferItemViewModel>? Finished;
 
@@ -109,13 +107,18 @@ public sealed class FileTransferViewModel : ReactiveObject
 
     public void SetPointerOver(bool value) => IsPointerOver = value;
 
-    /// <summary>Queues a file, or a folder with everything in it, into <paramref name="targetDirectory"/>; ends when all of it has.</summary>
-    public async Task EnqueueAsync(IFileSystem from, FileEntry entry, IFileSystem to, string targetDirectory, bool overwrite = false)
+    /// <summary>
+    /// Queues a file, or a folder with everything in it, into <paramref name="targetDirectory"/>; ends when all of it has,
+    /// with the number of files copied. <paramref name="askConflict"/>, from the tab that starts it, asks about a file that
+    /// exists at the target when the Transfer page says to ask.
+    /// </summary>
+    public async Task<int> EnqueueAsync(IFileSystem from, FileEntry entry, IFileSystem to, string targetDirectory, bool overwrite = false,
+        Func<string, Task<FileExistsAction>>? askConflict = null)
     {
         var target = to.Combine(targetDirectory, entry.Name);
         if (!entry.IsDirectory)
         {
-            var item = new TransferItemViewModel(entry, from, to, target) { ConflictResolved = overwrite };
+            var item = new TransferItemViewModel(entry, from, to, target) { ConflictResolved = overwrite, AskConflict = askConflict };
             await Dispatcher.UIThread.InvokeAsync(() =>
             {
                 Transfers.Add(item);
@@ -123,12 +126,12 @@ public sealed class FileTransferViewModel : ReactiveObject
                 Start(item);
             });
             await item.Ended.Task;
-            return;
+            return item.State == TransferState.Done ? 1 : 0;
         }
         if (to.Find(target) is null)
             to.CreateDirectory(target);
         var children = (await from.ListAsync(entry.FullPath)).Where(c => _settings.ShowHiddenFiles || !c.Name.StartsWith('.'));
-        await Task.WhenAll(children.Select(child => EnqueueAsync(from, child, to, target)));
+        return (await Task.WhenAll(children.Select(child => EnqueueAsync(from, child, to, target, askConflict: askConflict)))).Sum();
     }
 
     private void Start(TransferItemViewModel item)
@@ -201,7 +204,7 @@ public sealed class FileTransferViewModel : ReactiveObject
             return item.ConflictResolved = true;
         var action = _settings.FileExistsAction;
         if (action == FileExistsAction.Ask)
-            action = AskConflict is { } ask ? await Dispatcher.UIThread.InvokeAsync(() => ask(item.FileName)) : FileExistsAction.Skip;
+            action = item.AskConflict is { } ask ? await Dispatcher.UIThread.InvokeAsync(() => ask(item.FileName)) : FileExistsAction.Skip;
         item.ConflictResolved = true;
         if (action == FileExistsAction.Rename)
         {

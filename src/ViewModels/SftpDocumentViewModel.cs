@@ -41,6 +41,7 @@ public sealed class SftpDocumentViewModel : SftpDocumentBase
         foreach (var bookmark in bookmarks.GetAll(session.Profile.Id))
             Bookmarks.Add(new DirectoryBookmarkViewModel(bookmark));
         Bookmarks.CollectionChanged += (_, _) => this.RaisePropertyChanged(nameof(HasBookmarks));
+        Transfers.Finished += RefreshAfterUpload;
         LocalPane.PropertyChanged += (_, e) => FollowPaths(e.PropertyName);
         RemotePane.PropertyChanged += (_, e) => FollowPaths(e.PropertyName);
     }
@@ -73,13 +74,13 @@ public sealed class SftpDocumentViewModel : SftpDocumentBase
 
     private async Task UploadAsync()
     {
-        await Task.WhenAll(LocalPane.SelectedEntries.ToList().Select(e => Transfers.EnqueueAsync(LocalPane.Files, e, RemotePane.Files, RemotePane.CurrentPath)));
+        await Task.WhenAll(LocalPane.SelectedEntries.ToList().Select(e => Transfers.EnqueueAsync(LocalPane.Files, e, RemotePane.Files, RemotePane.CurrentPath, askConflict: AskConflict)));
         await RemotePane.NavigateAsync(RemotePane.CurrentPath);
     }
 
     private async Task DownloadAsync()
     {
-        await Task.WhenAll(RemotePane.SelectedEntries.ToList().Select(e => Transfers.EnqueueAsync(RemotePane.Files, e, LocalPane.Files, LocalPane.CurrentPath)));
+        await Task.WhenAll(RemotePane.SelectedEntries.ToList().Select(e => Transfers.EnqueueAsync(RemotePane.Files, e, LocalPane.Files, LocalPane.CurrentPath, askConflict: AskConflict)));
         await LocalPane.NavigateAsync(LocalPane.CurrentPath);
     }
 
@@ -150,6 +151,13 @@ public sealed class SftpDocumentViewModel : SftpDocumentBase
         }
     }
 
+    /// <summary>A finished upload into the folder the remote pane shows, retried or not, shows there.</summary>
+    private void RefreshAfterUpload(TransferItemViewModel item)
+    {
+        if (item is { State: TransferState.Done } && item.To == RemotePane.Files && RemotePane.Files.Parent(item.TargetPath) == RemotePane.CurrentPath)
+            FireAndForget.Run(() => RemotePane.NavigateAsync(RemotePane.CurrentPath), nameof(RefreshAfterUpload));
+    }
+
     private void FollowPaths(string? property)
     {
         if (property == nameof(FileListViewModel.CurrentPath) && _sync is { IsRunning: false } sync)
@@ -199,6 +207,8 @@ public sealed class SftpDocumentViewModel : SftpDocumentBase
 
     public override void OnClosed()
     {
+        base.OnClosed();
+        Transfers.Finished -= RefreshAfterUpload;
         LocalPane.Detach();
         RemotePane.Detach();
         _watchers.ForEach(w => w.Dispose());

@@ -16,7 +16,14 @@ public partial class SftpDocumentView
             return;
         vm.OpenWithSystem = OpenWithSystemAsync;
         vm.ShowViewer = ShowViewerAsync;
-        vm.Transfers.AskConflict ??= AskConflictAsync;
+        vm.AskConflict = name => AskConflictAsync(this, name);
+    }
+
+    /// <summary>Closes a window that the tab opened when the tab closes.</summary>
+    internal static void CloseWithTab(Docking.SftpDocumentBase tab, Window window)
+    {
+        tab.Closed += window.Close;
+        window.Closed += (_, _) => tab.Closed -= window.Close;
     }
 
     private async Task OpenWithSystemAsync(string path)
@@ -46,9 +53,9 @@ public partial class SftpDocumentView
         return Task.CompletedTask;
     }
 
-    private async Task<FileExistsAction> AskConflictAsync(string name)
+    internal static async Task<FileExistsAction> AskConflictAsync(Control view, string name)
     {
-        if (TopLevel.GetTopLevel(this) is not Window owner)
+        if (TopLevel.GetTopLevel(view) is not Window owner)
             return FileExistsAction.Skip;
         var choice = new ComboBox
         {

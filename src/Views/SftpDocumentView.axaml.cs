@@ -105,6 +105,7 @@ public partial class SftpDocumentView : UserControl
         {
             DataContext = vm
         };
+        CloseWithTab(vm, window);
         window.Show(owner);
         return Task.CompletedTask;
     }
@@ -184,6 +185,7 @@ public partial class SftpDocumentView : UserControl
         }
 
         var window = new DirectorySyncWindow { DataContext = sync };
+        if (DataContext is SftpDocumentViewModel vm) CloseWithTab(vm, window);
         window.Show(owner);
         return Task.CompletedTask;
     }

@@ -68,6 +68,10 @@ public class SftpSyncTests
         Loopback.Await(deleting);
         var kept = new JsonBookmarkStore(AppPaths.FileIn("bookmarks.json")).GetAll(sftp.Session.Profile.Id);
         Assert.Equal("inner", Assert.Single(kept).Name);
+
+        Loopback.Await(sftp.ShowBookmarkManager!());
+        window.ViewModel().Workspace.RequestClose(sftp);
+        Assert.Empty(window.OwnedWindows.OfType<DirectoryBookmarksWindow>());
     }
 
     [AvaloniaFact]
@@ -119,7 +123,8 @@ public class SftpSyncTests
         Loopback.WaitUntil(() => sync.Result!.Succeeded == 2 && !sync.IsRunning);
         Assert.Equal("s", File.ReadAllText(Path.Combine(local, "from-server.txt")));
         Assert.False(File.Exists(Path.Combine(local, "extra.txt")));
-        dialog.Close();
+        window.ViewModel().Workspace.RequestClose(sftp);
+        Assert.False(dialog.IsVisible);
     }
 
     [AvaloniaFact]
@@ -145,5 +150,12 @@ public class SftpSyncTests
         Assert.Equal("L", ReadRemote(dual.RightBrowser.Files, right + "/from-left.txt"));
         Assert.Equal("R", ReadRemote(dual.LeftBrowser.Files, left + "/from-right.txt"));
         Assert.Equal(["from-left.txt", "from-right.txt"], dual.RightBrowser.Entries.Select(e => e.Name).Order());
+
+        Loopback.Service<ISettingsService>().Settings.FileExistsAction = Core.Models.FileExistsAction.Ask;
+        SftpTests.Select(dual.LeftBrowser, "from-left.txt");
+        var again = Task.Run(async () => await dual.CopyLeftToRightCommand.Execute().ToTask());
+        Loopback.Press(Loopback.Message(window, "from-left.txt"), primary: false);
+        Loopback.Await(again);
+        Assert.Equal(Strings.Format("DualSftp_Copied", 0, right), dual.StatusText);
     }
 }

@@ -138,6 +138,7 @@ public class SftpTests
 
             sftp.Transfers.RetryCommand.Execute(item.Id).Subscribe();
             Loopback.WaitUntil(() => item.State == TransferState.Done);
+            Loopback.WaitUntil(() => sftp.RemotePane.Entries.Any(e => e.Name == "big.bin" && e.Size == bytes.Length));
             Assert.True(clock.Elapsed > TimeSpan.FromSeconds(1.6), clock.Elapsed.ToString());
             using (var read = sftp.RemotePane.Files.OpenRead(remote + "/big.bin"))
             using (var copy = new MemoryStream())
