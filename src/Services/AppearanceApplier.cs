@@ -9,7 +9,7 @@ namespace VelaShell.Services;
 /// <summary>Puts the appearance settings into the application's resources, at start and on every change.</summary>
 public static class AppearanceApplier
 {
-    private static readonly int[] FontSizes = [9, 10, 11, 12, 13, 15, 16, 20];
+    private static readonly int[] FontSizes = [9, 10, 11, 12, 13, 14, 15, 16, 20];
 
     private static readonly Dictionary<string, string> WhiteTheme = new()
     {

@@ -54,16 +54,17 @@ public sealed class TerminalView : UserControl
 
     private void Apply()
     {
-        if (_control is { } control && Settings is { } settings)
-            Apply(control, settings);
+        if (_control is not { } control || Settings is not { } settings)
+            return;
+        Apply(control, settings);
+        (Padding, Background) = (new Avalonia.Thickness(settings.TerminalBehavior.Padding), control.Background);
     }
 
-    /// <summary>The terminal settings the control can show: font, size, line height, padding, colours, palette and style.</summary>
+    /// <summary>The terminal settings the control can show: font, size, line height, colours, palette and style; the view pads it.</summary>
     private static void Apply(TerminalControl control, AppSettings settings)
     {
         control.FontFamily = new FontFamily(settings.TerminalFont);
         control.FontSize = settings.TerminalFontSize;
-        control.Padding = new Avalonia.Thickness(settings.TerminalBehavior.Padding);
         if (Color.TryParse(settings.TerminalForeground, out var foreground))
             control.Foreground = new SolidColorBrush(foreground);
         if (Color.TryParse(settings.TerminalBackground, out var background))

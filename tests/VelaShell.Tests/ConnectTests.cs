@@ -26,7 +26,8 @@ public class ConnectTests
         var control = window.GetVisualDescendants().OfType<Iciclecreek.Terminal.TerminalControl>().Single();
         Assert.Equal(15, control.FontSize);
         Assert.Equal(Avalonia.Media.Color.Parse("#102030"), ((Avalonia.Media.ISolidColorBrush)control.Background!).Color);
-        Assert.Equal(new Avalonia.Thickness(4), control.Padding);
+        window.UpdateLayout();
+        Assert.Equal(new Avalonia.Point(4, 4), control.Bounds.Position);
 
         window.ViewModel().Workspace.RequestClose(window.ViewModel().Workspace.Documents.OfType<TerminalDocument>().Single());
         Assert.False(terminal.IsConnected);

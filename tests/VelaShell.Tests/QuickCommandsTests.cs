@@ -61,6 +61,7 @@ public class QuickCommandsTests
         editor.EditingCommand!.IsBuiltInOverride = true;
         editor.SaveEditCommand.Execute().Subscribe();
         Assert.True(editor.HasBuiltInChanges);
+        Assert.Equal(("", ""), (editor.NewName, editor.NewCommandText));
 
         var restarted = new QuickCommandStore(AppPaths.FileIn("quick-commands.json"));
         var saved = Assert.Single(restarted.Load().BuiltInOverrides);
@@ -74,6 +75,9 @@ public class QuickCommandsTests
         Assert.False(editor.HasBuiltInChanges);
         Assert.Equal("df -h", editor.Commands.Single(c => c.IsDefault && c.Name == "Disk").CommandText);
 
+        editor.EditingCommand = editor.Commands.Single(c => c.IsDefault && c.Name == "Top");
+        editor.CancelEditCommand.Execute().Subscribe();
+        Assert.Equal(("", ""), (editor.NewName, editor.NewCommandText));
         editor.EditingCommand = editor.Commands.Single(c => c.IsDefault && c.Name == "Top");
         editor.NewCategory = QuickCommandStore.BuiltInCategory;
         editor.SaveNewCommandCommand.Execute().Subscribe();

@@ -173,16 +173,19 @@ public sealed class QuickCommandEditorViewModel : ReactiveObject
     public bool HasBuiltInChanges => _store.Load().BuiltInOverrides.Count > 0;
     public string? ErrorMessage { get; private set => this.RaiseAndSetIfChanged(ref field, value); }
 
-    /// <summary>The command in the editor; choosing one loads its fields.</summary>
+    /// <summary>The command in the editor; choosing one loads its fields, and leaving it (saved or cancelled) clears them.</summary>
     public QuickCommandViewModel? EditingCommand
     {
         get;
         set
         {
+            var wasEditing = field is not null;
             this.RaiseAndSetIfChanged(ref field, value);
             ErrorMessage = null;
             if (value is not null)
                 (NewName, NewCategory, NewCommandText, NewDescription) = (value.Name, value.Category, value.CommandText, value.Description);
+            else if (wasEditing)
+                (NewName, NewCommandText, NewDescription) = ("", "", "");
         }
     }
 

@@ -15,6 +15,7 @@ public sealed class XServerSettingsPageViewModel : ReactiveObject
         _engine = engine;
         engine.Config.PropertyChanged += (_, _) =>
         {
+            this.RaisePropertyChanged(nameof(ExecutablePath));
             this.RaisePropertyChanged(nameof(DetectionText));
             this.RaisePropertyChanged(nameof(CommandPreview));
         };
