@@ -31,6 +31,7 @@ public partial class App : Application
         Services = ConfigureServices();
         AppearanceApplier.Attach(this, Services.GetRequiredService<ISettingsService>().Settings);
         Services.GetRequiredService<SecurityAlerts>();
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => Services.GetRequiredService<XServerEngine>().Stop();
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
             var splash = ShowSplash(Services.GetRequiredService<ISettingsService>().Settings);

@@ -82,6 +82,7 @@ public sealed class MainWindowViewModel : ReactiveObject
             async (progress, cancellationToken) =>
             {
                 var terminal = await TerminalTabViewModel.OpenAsync(await _connector.ConnectAsync(_sessions.Find(profile.Id) ?? profile, progress, cancellationToken));
+                await XServerToggle.ForwardAsync(terminal);
                 if (_settings.AutoRecordSessions)
                     terminal.Recorder = _recordings.Start(terminal.Session.Profile, 120, 32);
                 return new TerminalDocument(terminal);
