@@ -91,15 +91,20 @@ public sealed class XServerEngine
         StateChanged?.Invoke(this, EventArgs.Empty);
     }
 
+    /// <summary>Ends the server with SIGTERM, so that it removes its lock file and socket; killed when it does not end.</summary>
     public void Stop()
     {
         if (_process is { } process && !process.HasExited)
         {
-            process.Kill();
+            if (OperatingSystem.IsWindows() || kill(process.Id, 15) != 0 || !process.WaitForExit(5000))
+                process.Kill();
             process.WaitForExit(5000);
         }
         StateChanged?.Invoke(this, EventArgs.Empty);
     }
+
+    [System.Runtime.InteropServices.DllImport("libc", SetLastError = true)]
+    private static extern int kill(int pid, int signal);
 
     /// <summary>Asks the server to let go of keyboard and pointer grabs (the XF86Ungrab key, through xdotool when installed).</summary>
     public void BreakGrabs()
