@@ -228,7 +228,7 @@ public class SftpTests
             Assert.Contains(window.ViewModel().Notifications.Items, n => n.Title.Contains("x.txt"));
 
             Loopback.Await(sftp.RemotePane.DeleteAsync(sftp.RemotePane.Entries.ToList()));
-            Assert.Empty(sftp.RemotePane.Entries);
+            Assert.True(sftp.RemotePane.Entries.Count == 0, sftp.RemotePane.Error);
         }
         finally
         {
