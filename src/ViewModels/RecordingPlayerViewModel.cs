@@ -68,6 +68,7 @@ public sealed partial class RecordingPlayerViewModel : ReactiveObject
         finally
         {
             IsPlaying = false;
+            _playing = null;
         }
     }
 

@@ -101,6 +101,11 @@ public class SecurityTests
         vm.Speed = 50;
         vm.PlayCommand.Execute().Subscribe();
         Loopback.WaitUntil(() => vm.Output.Contains("etc") && !vm.IsPlaying);
+        vm.PlayCommand.Execute().Subscribe();
+        Assert.True(vm.IsPlaying);
+        vm.StopCommand.Execute().Subscribe();
+        Loopback.WaitUntil(() => !vm.IsPlaying);
+        vm.StopCommand.Execute().Subscribe();
         player.Close();
         settings.Close();
     }
