@@ -67,7 +67,8 @@ public sealed class XServerToggleViewModel : ReactiveObject
 
     /// <summary>
     /// While the X server runs, the terminal's session forwards the server's port 6000+N here and its shell gets
-    /// DISPLAY=localhost:N; N is the session's own with "a display for each session", else the one the sessions share.
+    /// DISPLAY=localhost:N; N is the session's own with "a display for each session", else the one the sessions share,
+    /// or the next one free where that port is taken on the server.
     /// </summary>
     public async Task ForwardAsync(TerminalTabViewModel terminal)
     {
@@ -94,7 +95,7 @@ public sealed class XServerToggleViewModel : ReactiveObject
                 };
                 Poll();
             }
-            catch (Renci.SshNet.Common.SshException) when (perSession && display < 99)
+            catch (Renci.SshNet.Common.SshException) when (display < 99)
             {
                 continue;
             }
