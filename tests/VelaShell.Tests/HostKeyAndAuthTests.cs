@@ -62,6 +62,19 @@ public class HostKeyAndAuthTests
     }
 
     [AvaloniaFact]
+    public void Open_sftp_asks_for_an_unknown_key_once_for_the_session_and_its_sftp_channel()
+    {
+        var window = Loopback.MainWindow();
+        Loopback.Service<ISettingsService>().Settings.ConfirmFirstHostKey = true;
+        var connecting = window.ViewModel().OpenSftp(Loopback.Profile());
+        ((ICommand)WaitForPrompt(window).TrustOnceCommand).Execute(null);
+        Loopback.WaitUntil(() => !window.ViewModel().Workspace.Documents.Contains(connecting));
+        Assert.Single(window.ViewModel().Workspace.Documents.OfType<SftpDocumentViewModel>());
+        Assert.Empty(window.OwnedWindows);
+        Assert.Null(Loopback.Service<IKnownHostStore>().Find(Loopback.Host, Loopback.Port));
+    }
+
+    [AvaloniaFact]
     public void Logins_by_key_file_with_or_without_passphrase_default_key_shared_credential_and_agent()
     {
         Loopback.MainWindow();

@@ -21,6 +21,9 @@ public sealed class SshSession : ReactiveObject, IDisposable
     public SessionProfile Profile { get; }
     public SshClient Client { get; }
     public DateTime ConnectedAt { get; }
+
+    /// <summary>The fingerprint of the host key the connection was let in with.</summary>
+    public string? HostKeyFingerprint { get; init; }
     public SessionStatus Status { get => _status; set => this.RaiseAndSetIfChanged(ref _status, value); }
 
     public void Dispose()

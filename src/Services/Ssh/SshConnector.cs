@@ -78,10 +78,10 @@ public sealed class SshConnector(
             while (true)
             {
                 var info = await CreateConnectionInfoAsync(login, host, port, useProxy, cancellationToken);
-                SshClient client;
+                (SshClient Client, string Fingerprint) connected;
                 try
                 {
-                    client = await ConnectCheckedAsync(() => new SshClient(info), profile.Host, profile.Port, cancellationToken);
+                    connected = await ConnectCheckedAsync(() => new SshClient(info), profile.Host, profile.Port, null, cancellationToken);
                 }
                 catch (SshAuthenticationException ex)
                 {
@@ -94,7 +94,7 @@ public sealed class SshConnector(
                     Remember(profile, login, answer);
                 MarkSharedCredential(answer?.UpdateSharedCredential == true ? profile : login, profile.Id, failed: false);
                 AddToAgent(login);
-                return new SshSession(profile, client, jump);
+                return new SshSession(profile, connected.Client, jump) { HostKeyFingerprint = connected.Fingerprint };
             }
         }
         catch
@@ -104,36 +104,38 @@ public sealed class SshConnector(
         }
     }
 
-    /// <summary>An SFTP channel on a connected session's login; the server's key is checked as at connect.</summary>
+    /// <summary>An SFTP channel on a connected session's login; the key the session was let in with is trusted, another is checked as at connect.</summary>
     public async Task<SftpClient> OpenSftpAsync(SshSession session, CancellationToken cancellationToken)
     {
-        return await ConnectCheckedAsync(() => new SftpClient(session.Client.ConnectionInfo), session.Profile.Host, session.Profile.Port,
-            cancellationToken);
+        return (await ConnectCheckedAsync(() => new SftpClient(session.Client.ConnectionInfo), session.Profile.Host, session.Profile.Port,
+            session.HostKeyFingerprint, cancellationToken)).Client;
     }
 
     /// <summary>
     /// Connects a client; a host key not on record fails that try, is decided by the verifier while no connection waits,
-    /// and once trusted the client connects again accepting that key.
+    /// and once trusted the client connects again accepting that key. Returns the client and the fingerprint of the key it accepted.
     /// </summary>
-    private async Task<T> ConnectCheckedAsync<T>(Func<T> create, string host, int port, CancellationToken cancellationToken) where T : BaseClient
+    private async Task<(T Client, string Fingerprint)> ConnectCheckedAsync<T>(Func<T> create, string host, int port, string? trusted,
+        CancellationToken cancellationToken) where T : BaseClient
     {
-        string? trusted = null;
         while (true)
         {
             HostKeyInfo? unknown = null;
+            var fingerprint = "";
             var client = create();
             client.HostKeyReceived += (_, e) =>
             {
                 var key = new HostKeyInfo(host, port, e.HostKeyName, e.HostKey);
+                fingerprint = key.Fingerprint;
                 e.CanTrust = key.Fingerprint == trusted || verifier.IsKnown(key);
                 unknown = e.CanTrust ? null : key;
             };
             try
             {
                 await client.ConnectAsync(cancellationToken);
-                return client;
+                return (client, fingerprint);
             }
-            catch (SshConnectionException) when (unknown is { } key && trusted is null)
+            catch (SshConnectionException) when (unknown is { } key)
             {
                 client.Dispose();
                 if (!await verifier.VerifyAsync(key))
