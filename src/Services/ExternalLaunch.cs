@@ -72,7 +72,8 @@ public sealed class ExternalLaunch
             return;
         if (!(_settings.AllowExternalLaunch && _settings.RegisterProtocolHandlers))
         {
-            File.Delete(DesktopEntry);
+            if (File.Exists(DesktopEntry))
+                File.Delete(DesktopEntry);
             return;
         }
         Directory.CreateDirectory(Path.GetDirectoryName(DesktopEntry)!);
