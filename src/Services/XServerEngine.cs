@@ -63,7 +63,7 @@ public sealed class XServerEngine
     public IReadOnlyList<string> Arguments()
     {
         var xephyr = Path.GetFileName(Detect() ?? Config.ExecutablePath).StartsWith("Xephyr", StringComparison.Ordinal) || (Config.ExecutablePath.Length == 0 && Config.Engine == 0);
-        var args = new List<string> { $":{Config.DisplayNumber}", Config.ListenTcp ? "-listen" : "-nolisten", "tcp",
+        var args = new List<string> { $":{Config.DisplayNumber}", Config.ListenTcp ? "-listen" : "-nolisten", "tcp", "-noreset",
             Config.CompositingManager ? "+extension" : "-extension", "Composite" };
         if (xephyr)
         {
