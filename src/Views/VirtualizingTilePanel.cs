@@ -521,6 +521,8 @@ public sealed class VirtualizingTilePanel : VirtualizingPanel
 
 		if (recycleKey == ItemIsOwnContainer)
 		{
+			// The key goes with the child, so a later realization prepares and adds the item again.
+			element.ClearValue(RecycleKeyProperty);
 			RemoveInternalChild(element);
 			return;
 		}

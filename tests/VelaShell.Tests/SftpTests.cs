@@ -237,6 +237,18 @@ public class SftpTests
     }
 
     [AvaloniaFact]
+    public void The_file_list_panel_shows_items_that_are_their_own_containers_again_after_a_move()
+    {
+        var items = new System.Collections.ObjectModel.ObservableCollection<ListBoxItem> { new() { Content = "a" }, new() { Content = "b" } };
+        var list = new ListBox { ItemsSource = items, ItemsPanel = new Avalonia.Controls.Templates.FuncTemplate<Panel?>(() => new VirtualizingTilePanel()) };
+        new Window { Content = list, Width = 300, Height = 200 }.Show();
+        Dispatcher.UIThread.RunJobs();
+        items.Move(0, 1);
+        list.UpdateLayout();
+        Assert.All(items, item => Assert.Same(list.ItemsPanelRoot, item.GetVisualParent()));
+    }
+
+    [AvaloniaFact]
     public void With_the_file_browser_option_a_connect_opens_the_sftp_tab_beside_the_terminal()
     {
         var window = Loopback.MainWindow();
