@@ -1,9 +1,7 @@
 using System;
 using VelaShell.Core.Commands;
 using VelaShell.Core.Credentials;
-using VelaShell.Core.Profiles;
 using VelaShell.Core.Resources;
-using VelaShell.Core.Sessions;
 
 namespace VelaShell.ViewModels;
 

@@ -1,7 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
-using VelaShell.Assets;
 using VelaShell.Localization;
 
 namespace VelaShell.Views;

@@ -4,7 +4,6 @@ using Avalonia.Input;
 using Avalonia.Media;
 using VelaShell.Docking.Models;
 using VelaShell.Localization;
-using VelaShell.Plugin.Sdk.ShellInternal.Docking;
 
 namespace VelaShell.Docking.Controls;
 

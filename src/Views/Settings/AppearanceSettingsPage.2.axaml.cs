@@ -8,7 +8,6 @@ using Avalonia.Markup.Xaml;
 using Avalonia.Media;
 using VelaShell.Controls;
 using VelaShell.Converters;
-using VelaShell.Helpers;
 using VelaShell.Localization;
 using VelaShell.ViewModels;
 

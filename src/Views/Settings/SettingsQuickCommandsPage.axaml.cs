@@ -2,7 +2,6 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using VelaShell.Core.Models;
-using VelaShell.Presentation.Services;
 using VelaShell.Presentation.ViewModels;
 using VelaShell.ViewModels;
 

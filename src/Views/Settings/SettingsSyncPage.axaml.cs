@@ -3,7 +3,6 @@ using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
 using VelaShell.Core.Models;
 using VelaShell.Core.Sync;
-using VelaShell.Presentation.Services;
 using VelaShell.ViewModels;
 
 namespace VelaShell.Views.Settings;
