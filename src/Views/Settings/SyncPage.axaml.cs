@@ -20,11 +20,11 @@ public partial class SyncPage : UserControl
             // link, which can carry extra query text beyond the tooltip.
             if (sender is not TextBlock tb || tb.Tag is not string url)
                 return;
-            var launcher = TopLevel.GetTopLevel(this);
+            var topLevel = TopLevel.GetTopLevel(this);
             // Launcher is absent when the control has no top level, so the click silently does
             // nothing.
-            if (launcher?.Launcher is { } lnch)
-                await lnch.LaunchUriAsync(new Uri(url));
+            if (topLevel?.Launcher is { } launcher)
+                await launcher.LaunchUriAsync(new Uri(url));
         }, "OpenLink_PointerPressed");
     }
 }

@@ -26,10 +26,10 @@ public partial class TransferSettingsPage : UserControl
     {
         FireAndForget.Run(async () =>
         {
-            var d = await PickDirectoryAsync(Strings.SetTransfer_BrowseDownloadDlgTitle, DownloadDirBox?.Text);
+            var directory = await PickDirectoryAsync(Strings.SetTransfer_BrowseDownloadDlgTitle, DownloadDirBox?.Text);
             // A null result means the picker was cancelled, and the old text is kept. Setting Text
             // updates the setting through the TextBox's two-way binding.
-            if (d is not null && DownloadDirBox is not null) DownloadDirBox.Text = d;
+            if (directory is not null && DownloadDirBox is not null) DownloadDirBox.Text = directory;
         }, "BrowseDownloadDir_Click");
     }
 
@@ -39,10 +39,10 @@ public partial class TransferSettingsPage : UserControl
         FireAndForget.Run(async () =>
         {
             // The filter offers only .exe files, though the box also accepts a typed command.
-            var f = await PickOpenFileAsync(
+            var file = await PickOpenFileAsync(
                 Strings.TransferEditorDlgTitle,
                 new(Strings.TransferEditorFilter, ["*.exe"]));
-            if (f is not null && EditorPathBox is not null) EditorPathBox.Text = f;
+            if (file is not null && EditorPathBox is not null) EditorPathBox.Text = file;
         }, "BrowseEditor_Click");
     }
 }
