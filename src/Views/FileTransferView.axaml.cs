@@ -1,4 +1,3 @@
-using System.CodeDom.Compiler;
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;

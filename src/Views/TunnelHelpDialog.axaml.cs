@@ -10,12 +10,7 @@ public partial class TunnelHelpDialog : Window
     public TunnelHelpDialog()
     {
         InitializeComponent();
-        // Applies the dialog window chrome; the third argument is passed as null.
-        WindowChrome.Apply(
-            this,
-            WindowChromeKind.Dialog,
-            null
-        );
+        WindowChrome.Apply(this, WindowChromeKind.Dialog);
     }
 
     private void Close_Click(object? sender, RoutedEventArgs e)

@@ -14,7 +14,7 @@ public partial class XServerPanelView : UserControl
     public XServerPanelView()
     {
         InitializeComponent();
-        // Cache one delegate instance so the ReferenceEquals check above can recognise it later.
+        // Cache one delegate instance so the ReferenceEquals check in OnDataContextChanged can recognise it later.
         _confirmDisconnect = ConfirmDisconnectAsync;
         DataContextChanged += OnDataContextChanged;
     }
