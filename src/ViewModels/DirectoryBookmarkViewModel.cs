@@ -17,11 +17,7 @@ public sealed class DirectoryBookmarkViewModel : ReactiveObject
     {
         // Cloned so later edits to the caller's object can't change what bindings show without a
         // notification.
-        var copy = bookmark?.Clone();
-        if (copy is null)
-            throw new ArgumentNullException(nameof(bookmark));
-
-        _bookmark = copy;
+        _bookmark = bookmark?.Clone() ?? throw new ArgumentNullException(nameof(bookmark));
     }
 
     public Guid Id => _bookmark.Id;

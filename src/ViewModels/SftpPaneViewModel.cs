@@ -20,7 +20,7 @@ public sealed record DualSftpEndpoint(SessionProfile Profile, Guid SessionId, Ss
     /// Optional; null means this endpoint offers no protocol action hook.
     /// </summary>
     public Func<string, string, Task>? InvokeProtocolAction { get; init; }
-};
+}
 
 /// <summary>Represents one breadcrumb segment in the Dual-pane path bar.</summary>
 public sealed record BreadcrumbSegment(string Name, string Path);
