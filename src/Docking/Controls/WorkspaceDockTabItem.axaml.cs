@@ -20,6 +20,6 @@ public partial class WorkspaceDockTabItem : DockTabItemBase
 
     public WorkspaceDockTabItem()
     {
-        InitializeComponent(true);
+        InitializeComponent();
     }
 }
