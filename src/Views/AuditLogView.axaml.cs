@@ -21,7 +21,7 @@ public partial class AuditLogView : Window
             WindowMoveDrag.BeginWindowMoveDrag(this, e);
     }
 
-    private void Header_DoubleTapped(object sender, Avalonia.Input.TappedEventArgs e)
+    private void Header_DoubleTapped(object sender, TappedEventArgs e)
     {
         // Double-clicking a caption button inside the title bar would otherwise also toggle
         // maximize, so taps that land on a Button or inside one are ignored.

@@ -1,15 +1,14 @@
-using AvaloniaUserControl = Avalonia.Controls.UserControl;
+using Avalonia.Controls;
 
 namespace VelaShell.Views;
 
-public partial class DualSftpDocumentView : AvaloniaUserControl
+public partial class DualSftpDocumentView : UserControl
 {
     /// <summary>
     /// Both panes bind LeftBrowser and RightBrowser from the view model.
     /// </summary>
     public DualSftpDocumentView()
     {
-        // Passing true also attaches dev tools in debug builds.
-        InitializeComponent(true);
+        InitializeComponent();
     }
 }

@@ -52,7 +52,7 @@ public partial class HostKeyPromptView : Window
         base.OnKeyDown(e);
     }
 
-    private void Header_PointerPressed(object? sender, Avalonia.Input.PointerPressedEventArgs e)
+    private void Header_PointerPressed(object? sender, PointerPressedEventArgs e)
     {
         if (e.GetCurrentPoint(this).Properties.IsLeftButtonPressed)
             WindowMoveDrag.BeginWindowMoveDrag(this, e);

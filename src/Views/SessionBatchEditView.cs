@@ -13,7 +13,7 @@ using VelaShell.ViewModels;
 
 namespace VelaShell.Views;
 
-public partial class SessionBatchEditView : Avalonia.Controls.Window
+public partial class SessionBatchEditView : Window
 {
     public SessionBatchEditView()
     {
