@@ -23,7 +23,7 @@ namespace VelaShell.Views.Settings
 
         private async Task PickBackgroundImageAsync()
         {
-            var owner = VelaShell.Services.IWindowHelper.FindOwner(this);
+            var owner = IWindowHelper.FindOwner(this);
             if (owner?.StorageProvider is null) return;
 
             var images = new FilePickerFileType("Images")
