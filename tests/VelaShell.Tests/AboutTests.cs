@@ -82,7 +82,11 @@ public class AboutTests
         Publish("99.0.0", Path.Combine(release, "data.txt"), Path.Combine(release, "VelaShell"));
         Run(about.CheckForUpdatesCommand, about);
         Assert.True(about.IsUpdateReady, about.UpdateStatus);
-        Run(about.RestartToUpdateCommand, about);
+        using (var loaded = new FileStream(Path.Combine(install, "data.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+        {
+            Run(about.RestartToUpdateCommand, about);
+            Assert.Equal("old data", new StreamReader(loaded).ReadToEnd());
+        }
         Assert.Equal("new data", File.ReadAllText(Path.Combine(install, "data.txt")));
         Loopback.WaitUntil(() => File.Exists(Path.Combine(install, "started.txt")));
 
@@ -110,7 +114,11 @@ public class AboutTests
         Assert.Equal("new a", File.ReadAllText(Path.Combine(install, "a.txt")));
         Assert.True(updates.HasJournal);
 
-        Run(about.RepairUpdateCommand, about);
+        using (var loaded = new FileStream(Path.Combine(install, "a.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+        {
+            Run(about.RepairUpdateCommand, about);
+            Assert.Equal("new a", new StreamReader(loaded).ReadToEnd());
+        }
         Assert.Equal("old a", File.ReadAllText(Path.Combine(install, "a.txt")));
         Assert.False(updates.HasJournal);
     }

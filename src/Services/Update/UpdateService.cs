@@ -70,9 +70,11 @@ public sealed class UpdateService(ISettingsService settings)
         {
             var target = Path.Combine(InstallDirectory, asset.Name);
             var mode = !OperatingSystem.IsWindows() && File.Exists(target) ? File.GetUnixFileMode(target) : (UnixFileMode?)null;
-            File.Copy(Path.Combine(staging, asset.Name), target, overwrite: true);
+            File.Copy(Path.Combine(staging, asset.Name), target + ".new", overwrite: true);
             if (mode is { } kept && !OperatingSystem.IsWindows())
-                File.SetUnixFileMode(target, kept);
+                File.SetUnixFileMode(target + ".new", kept);
+            // The new file takes the old one's name, so the running program keeps reading the file it loaded.
+            File.Move(target + ".new", target, overwrite: true);
         }
         journal.Phase = "done";
         WriteJournal(journal);
@@ -92,7 +94,10 @@ public sealed class UpdateService(ISettingsService settings)
         {
             var saved = Path.Combine(journal.UpdaterDirectory, "backup", Path.GetFileName(file.Path));
             if (file.Existed && File.Exists(saved))
-                File.Copy(saved, file.Path, overwrite: true);
+            {
+                File.Copy(saved, file.Path + ".new", overwrite: true);
+                File.Move(file.Path + ".new", file.Path, overwrite: true);
+            }
             else if (!file.Existed && File.Exists(file.Path))
                 File.Delete(file.Path);
         }
