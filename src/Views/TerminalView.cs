@@ -74,11 +74,16 @@ public sealed class TerminalView : UserControl
         if (control.Options is { } options)
             options.LineHeight = Math.Max(1, settings.TerminalBehavior.LineHeight / (settings.TerminalFontSize * 1.2));
         string[] ansi = [.. settings.AnsiNormalColors, .. settings.AnsiBrightColors];
-        if (control.Options?.Theme is { } theme && ansi.Length == 16)
+        if (control.Options is { } terminalOptions && ansi.Length == 16)
+        {
+            // The terminal takes its palette when it is handed a new theme, not when its own one changes.
+            var theme = new XTerm.Options.ThemeOptions(terminalOptions.Theme);
             (theme.Black, theme.Red, theme.Green, theme.Yellow, theme.Blue, theme.Magenta, theme.Cyan, theme.White,
              theme.BrightBlack, theme.BrightRed, theme.BrightGreen, theme.BrightYellow, theme.BrightBlue, theme.BrightMagenta,
              theme.BrightCyan, theme.BrightWhite) = (ansi[0], ansi[1], ansi[2], ansi[3], ansi[4], ansi[5], ansi[6], ansi[7],
                 ansi[8], ansi[9], ansi[10], ansi[11], ansi[12], ansi[13], ansi[14], ansi[15]);
+            terminalOptions.Theme = theme;
+        }
         foreach (var gutter in (Avalonia.AvaloniaProperty[])[TerminalControl.GutterPromptBrushProperty, TerminalControl.GutterSuccessBrushProperty, TerminalControl.GutterFailureBrushProperty])
             if (settings.TerminalBehavior.GutterBlank)
                 control.SetValue(gutter, Brushes.Transparent);

@@ -22,8 +22,9 @@ public class ConnectTests
         Loopback.ReadUntil(window, terminal, "etc");
 
         var options = Loopback.Service<VelaShell.ViewModels.SettingsViewModel>();
-        (options.TerminalFontSize, options.Settings.TerminalBackground, options.TerminalBehavior.Padding) = (15, "#102030", 4);
+        (options.ColorSchemeIndex, options.TerminalFontSize, options.Settings.TerminalBackground, options.TerminalBehavior.Padding) = (3, 15, "#102030", 4);
         var control = window.GetVisualDescendants().OfType<Iciclecreek.Terminal.TerminalControl>().Single();
+        Assert.Equal((0xFF5555, 0xBD93F9), (control.Terminal!.Colors[1], control.Terminal.Colors[4]));
         Assert.Equal(15, control.FontSize);
         Assert.Equal(Avalonia.Media.Color.Parse("#102030"), ((Avalonia.Media.ISolidColorBrush)control.Background!).Color);
         window.UpdateLayout();
