@@ -1,4 +1,5 @@
 using Avalonia.Controls;
+using Avalonia.Controls.Templates;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using VelaShell.Core.Resources;
@@ -11,9 +12,12 @@ namespace VelaShell.Views;
 /// <summary>A file pane's list, in list or tile layout, with its toolbar; typing a name selects the first that starts with it.</summary>
 public partial class FileBrowserView : UserControl
 {
+    private readonly IDataTemplate? _rowTemplate;
+
     public FileBrowserView()
     {
         InitializeComponent();
+        _rowTemplate = EntryList.ItemTemplate;
         TypeAheadSelection.Attach(EntryList, this, item => ((FileEntry)item).Name);
         DataContextChanged += (_, _) =>
         {
@@ -37,6 +41,7 @@ public partial class FileBrowserView : UserControl
     {
         if (EntryList.ItemsPanelRoot is VirtualizingTilePanel panel)
             (panel.ItemWidth, panel.ItemHeight) = vm.IsTileView ? (160, 48) : (double.NaN, 26);
+        EntryList.ItemTemplate = vm.IsTileView ? (IDataTemplate)Resources["TileTemplate"]! : _rowTemplate;
     }
 
     private void EntryList_SelectionChanged(object? sender, SelectionChangedEventArgs e)

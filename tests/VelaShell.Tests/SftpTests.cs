@@ -1,4 +1,5 @@
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
 using Avalonia.Headless.XUnit;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
@@ -190,7 +191,7 @@ public class SftpTests
     }
 
     [AvaloniaFact]
-    public void The_path_bar_hidden_files_fast_delete_the_log_and_the_notification_follow_their_settings()
+    public void The_path_bar_tiles_hidden_files_fast_delete_the_log_and_the_notification_follow_their_settings()
     {
         var window = Loopback.MainWindow();
         var sftp = Open(window);
@@ -213,6 +214,11 @@ public class SftpTests
 
         Loopback.Await(pane.NavigateAsync(local));
         Assert.DoesNotContain(".hidden", pane.Entries.Select(e => e.Name));
+        var browser = window.GetVisualDescendants().OfType<FileBrowserView>().Single(v => v.DataContext == pane);
+        browser.FindControl<ToggleButton>("TilesButton")!.IsChecked = true;
+        window.UpdateLayout();
+        Assert.Contains(browser.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == "sub" && t.Bounds.Width > 0);
+        pane.IsTileView = false;
         Settings.ShowHiddenFiles = true;
         Loopback.WaitUntil(() => pane.Entries.Any(e => e.Name == ".hidden"));
         Settings.ShowHiddenFiles = false;
