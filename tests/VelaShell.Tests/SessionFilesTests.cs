@@ -31,7 +31,7 @@ public class SessionFilesTests
     }
 
     [AvaloniaFact]
-    public void Importing_an_ssh_config_marks_the_saved_host_as_a_conflict_and_skips_it()
+    public void Importing_an_ssh_config_marks_the_saved_host_as_a_conflict_skips_it_and_without_skipping_replaces_it_by_one_found_host()
     {
         var window = Loopback.MainWindow();
         Repository.Delete(Repository.GetAll().Select(s => s.Id));
@@ -70,6 +70,24 @@ public class SessionFilesTests
         Assert.Equal((2200, "postgres", AuthMethod.PrivateKey), (db.Port, db.Username, db.AuthMethod));
         Assert.Equal(db.Id, Repository.GetAll().Single(s => s.Name == "jumped").JumpHostId);
         Assert.Single(Repository.GetAll(), s => s.Name == "web");
+
+        var twoHosts = TempFile("config", """
+            Host alpha
+                HostName web.example.test
+                User deploy
+            Host beta
+                HostName web.example.test
+                User deploy
+            """);
+        var replacing = new SessionImportViewModel(Repository, () => Task.FromResult<string?>(null), twoHosts);
+        closed = new SessionImportView { DataContext = replacing }.ShowDialog<SessionImportOutcome?>(window);
+        Loopback.WaitUntil(() => replacing.Sources[0].HasCandidates);
+        replacing.SkipExisting = false;
+        ((ICommand)replacing.SelectAllCommand).Execute(null);
+        Loopback.WaitUntil(() => ((ICommand)replacing.ImportCommand).CanExecute(null));
+        ((ICommand)replacing.ImportCommand).Execute(null);
+        Loopback.Await(closed);
+        Assert.Equal(["alpha", "beta"], Repository.GetAll().Where(s => s.Host == "web.example.test").Select(s => s.Name).Order());
     }
 
     [AvaloniaFact]

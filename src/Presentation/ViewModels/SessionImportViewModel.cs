@@ -87,12 +87,15 @@ public sealed class SessionImportViewModel : ReactiveObject
 
     internal async Task<IReadOnlyList<SessionImportItemViewModel>> ReadCandidatesAsync(SessionImportSource source)
     {
-        var saved = _repository.GetAll();
+        var saved = _repository.GetAll().ToList();
         var found = await source.ReadAsync(_askPassphrase);
         return found.Select(profile =>
         {
             var existing = saved.FirstOrDefault(s => s.Id == profile.Id)
                 ?? saved.FirstOrDefault(s => string.Equals(s.Host, profile.Host, StringComparison.OrdinalIgnoreCase) && s.Port == profile.Port && s.Username == profile.Username);
+            // A saved session is replaced by one found session at most.
+            if (existing is not null)
+                saved.Remove(existing);
             var item = new SessionImportItemViewModel(profile, existing);
             item.SetToggleable(existing is null || !SkipExisting);
             item.PropertyChanged += (_, e) =>
