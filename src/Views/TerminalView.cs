@@ -76,8 +76,13 @@ public sealed class TerminalView : UserControl
         string[] ansi = [.. settings.AnsiNormalColors, .. settings.AnsiBrightColors];
         if (control.Options is { } terminalOptions && ansi.Length == 16)
         {
-            // The terminal takes its palette when it is handed a new theme, not when its own one changes.
+            // The terminal takes its palette when it is handed a new theme, not when its own one changes;
+            // the copy holds the colours the terminal was made with, so it takes the control's foreground and background.
             var theme = new XTerm.Options.ThemeOptions(terminalOptions.Theme);
+            if (control.Foreground is ISolidColorBrush fore)
+                theme.Foreground = $"#{fore.Color.ToUInt32() & 0xFFFFFF:X6}";
+            if (control.Background is ISolidColorBrush back)
+                theme.Background = $"#{back.Color.ToUInt32() & 0xFFFFFF:X6}";
             (theme.Black, theme.Red, theme.Green, theme.Yellow, theme.Blue, theme.Magenta, theme.Cyan, theme.White,
              theme.BrightBlack, theme.BrightRed, theme.BrightGreen, theme.BrightYellow, theme.BrightBlue, theme.BrightMagenta,
              theme.BrightCyan, theme.BrightWhite) = (ansi[0], ansi[1], ansi[2], ansi[3], ansi[4], ansi[5], ansi[6], ansi[7],

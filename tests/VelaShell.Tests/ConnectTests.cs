@@ -25,6 +25,7 @@ public class ConnectTests
         (options.ColorSchemeIndex, options.TerminalFontSize, options.Settings.TerminalBackground, options.TerminalBehavior.Padding) = (3, 15, "#102030", 4);
         var control = window.GetVisualDescendants().OfType<Iciclecreek.Terminal.TerminalControl>().Single();
         Assert.Equal((0xFF5555, 0xBD93F9), (control.Terminal!.Colors[1], control.Terminal.Colors[4]));
+        Assert.Equal((0xF8F8F2, 0x102030), (control.Terminal.Colors.Foreground, control.Terminal.Colors.Background));
         Assert.Equal(15, control.FontSize);
         Assert.Equal(Avalonia.Media.Color.Parse("#102030"), ((Avalonia.Media.ISolidColorBrush)control.Background!).Color);
         window.UpdateLayout();
